@@ -22,6 +22,7 @@ using Welririx.StagingData;
 using Converter = Welririx.Core.Converter;
 using Welririx.UI.Web.Controls;
 using DateField = Welririx.UI.Web.Controls.DateField;
+using Button = Welririx.UI.Web.Controls.Button;
 
 namespace Welririx.CDR.BusinessLicense
 {    

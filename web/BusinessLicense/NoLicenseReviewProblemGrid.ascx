@@ -1,0 +1,2 @@
+<%@ Control Language="C#" Inherits="System.Web.UI.UserControl" %>
+<p>The selected reviews have no open problems.</p>
