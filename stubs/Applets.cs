@@ -634,6 +634,7 @@ namespace Welririx.UI.Web
 		public object[] Arguments { get; private set; }
 
 		public override Result InitView() => InitView(new object[0]);
+		public override Result InitView(object key) => InitView(new[] { key });
 		public Result InitView(params object[] args)
 		{
 			Arguments = args;

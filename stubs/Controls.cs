@@ -278,7 +278,7 @@ namespace Welririx.UI.Web.Controls
 				foreach (var c in cols)
 				{
 					var cell = row.Cells.ByColumn(c);
-					string text = cell?.Value is DateTime d ? d.ToString(d.TimeOfDay.Ticks == 0 ? "yyyy-MM-dd" : "yyyy-MM-dd HH:mm") : Converter.CastToString(cell?.Value);
+					string text = cell?.Value is DateTime d ? (d == DateTime.MinValue ? "" : d.ToString(d.TimeOfDay.Ticks == 0 ? "yyyy-MM-dd" : "yyyy-MM-dd HH:mm")) : Converter.CastToString(cell?.Value);
 					if (c.Zoom != null) w.Write("<td><button type=\"submit\" name=\"__zoom\" value=\"{0}|{1}|{2}\">{3}</button></td>", Key, k, E(c.ID ?? c.Bind), E(text));
 					else w.Write("<td>{0}</td>", E(text));
 				}

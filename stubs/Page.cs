@@ -224,7 +224,7 @@ namespace Welririx.UI.Web.Controls
 		{
 			if (leaving) return;
 			leaving = true;
-			Applet?.CallSave();
+			SaveAll();
 			Response.Redirect(url, false);
 			Context.ApplicationInstance.CompleteRequest();
 		}
@@ -437,8 +437,13 @@ namespace Welririx.UI.Web.Controls
 			foreach (var m in Messages) html.Append("<p><strong>").Append(System.Web.HttpUtility.HtmlEncode(m)).Append("</strong></p>");
 			if (!Applet.IsClean) html.Append("<p>(changes not saved)</p>");
 			(Form ?? (Control)this).Controls.AddAt(0, new LiteralControl(html.ToString()));
-			Applet.CallSave();
-			foreach (var c in contained.Values.Distinct()) c.CallSave();
+			SaveAll();
+		}
+
+		/// <summary>Every open applet keeps its state for the next request.</summary>
+		void SaveAll()
+		{
+			foreach (var a in (Host ?? AppletHost.Current).Applets.Values.ToList()) a.CallSave();
 		}
 
 		/// <summary>
