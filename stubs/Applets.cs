@@ -454,6 +454,7 @@ namespace Welririx.UI.Web
 		public object GetControlValue(string id) => id == null ? null : VContext.ControlValues[id];
 		public object GetControlValueContaining(string part)
 		{
+			if (part == null) return null;
 			var key = Keys().Where(k => k.IndexOf(part, StringComparison.Ordinal) >= 0 && VContext.ControlValues.ContainsKey(k)).OrderBy(k => k.Length).FirstOrDefault();
 			return key == null ? null : VContext.ControlValues[key];
 		}

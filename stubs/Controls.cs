@@ -234,15 +234,15 @@ namespace Welririx.UI.Web.Controls
 		public string ChangeRule { get; set; }
 		public string DeleteRule { get; set; }
 		public string SelectRule { get; set; }
-		public int ViewAccessID { set { CanView = Right(value, true); } }
-		public int AddAccessID { set { CanAdd = Right(value, false); } }
-		public int DeleteAccessID { set { CanDelete = Right(value, false); } }
+		public int ViewAccessID { set { CanView = Right(value); } }
+		public int AddAccessID { set { CanAdd = Right(value); } }
+		public int DeleteAccessID { set { CanDelete = Right(value); } }
 		internal GridState State;
 
-		/// <summary>Whether the signed-in user holds the right an access item names (no item: the default).</summary>
-		internal static bool Right(int accessId, bool unset)
+		/// <summary>Whether the signed-in user holds the right an access item names; 0 means no restriction, a negative id no access.</summary>
+		internal static bool Right(int accessId)
 		{
-			if (accessId <= 1) return unset;
+			if (accessId <= 0) return accessId == 0;
 			string path = null;
 			var user = AccessUser.Current;
 			return user.GetAccPath(accessId, ref path).IsSuccess && user.HaveAccRight(path);
@@ -298,9 +298,9 @@ namespace Welririx.UI.Web.Controls
 	/// <summary>The attachments of the bound component, with the rights to view, add and delete them.</summary>
 	public class AttachmentsCtl : WxControl
 	{
-		public int ViewAccessId { set { ClientAttributes["CanView"] = Grid.Right(value, true); } }
-		public int DeleteAccessId { set { ClientAttributes["CanDelete"] = Grid.Right(value, false); } }
-		public int AddAccessId { set { ClientAttributes["CanAdd"] = Grid.Right(value, false); } }
+		public int ViewAccessId { set { ClientAttributes["CanView"] = Grid.Right(value); } }
+		public int DeleteAccessId { set { ClientAttributes["CanDelete"] = Grid.Right(value); } }
+		public int AddAccessId { set { ClientAttributes["CanAdd"] = Grid.Right(value); } }
 		internal IEnumerable Items;
 		string shown = "";
 
@@ -596,6 +596,6 @@ namespace Welririx.UI.Web.Controls
 		public CmdSwapView(string containerId, string path) { ContainerId = containerId; Path = path; }
 		public string ContainerId { get; }
 		public string Path { get; }
-		public override bool Apply(Page page) => true;
+		public override bool Apply(Page page) => page.LoadContent(ContainerId, null, Path).IsSuccess;
 	}
 }

@@ -152,6 +152,7 @@ namespace Welririx.CDR.BusinessLicense
 		public ReviewProblem() : base("ReviewProblem") { }
 
 		public int ReviewProblemKey { get { return Int("ReviewProblemKey"); } set { Set("ReviewProblemKey", value); } }
+		public IReview Review => Ref<Review>("Review");
 		public string Description => Text("Description");
 		public IResolutionCode Resolution => Ref<ResolutionCode>("Resolution");
 		public DateTime ResolutionDate { get { return Date("ResolutionDate"); } set { Set("ResolutionDate", value); } }
