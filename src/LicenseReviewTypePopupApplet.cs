@@ -102,8 +102,8 @@ namespace Welririx.CDR.BusinessLicense
         }
 
         /// <summary>
-        /// Assumes an InitView overload has stored the application type in session; the unboxing
-        /// cast throws if it is missing. Key 1 shows the license type column, since rows are not
+        /// Every InitView overload stores the application type in session (1 when it is given none).
+        /// Key 1 shows the license type column, since rows are not
         /// narrowed to one type then.
         /// </summary>
         protected override Result InitialLoad()
@@ -121,16 +121,19 @@ namespace Welririx.CDR.BusinessLicense
 
         public override Result InitView()
         {
+            this.VContext.Session[this.SessionApplTypeKey] = 1;
             return base.InitView(true, base.PagePath + "/" + "LicenseReviewTypePopup.ascx");
         }
 
         public Result InitView(bool modal)
         {
+            this.VContext.Session[this.SessionApplTypeKey] = 1;
             return base.InitView(modal, true, base.PagePath + "/" + "LicenseReviewTypePopup.ascx");
         }
 
         public Result InitView(bool modal, DBOperativeCollection wheres)
         {
+            this.VContext.Session[this.SessionApplTypeKey] = 1;
             return base.InitView(modal, true, base.PagePath + "/" + "LicenseReviewTypePopup.ascx", wheres);
         }
 
@@ -381,8 +384,8 @@ namespace Welririx.CDR.BusinessLicense
 
         /// <summary>
         /// Keeps a row when the user may create that review type for this license type, or may
-        /// create reviews at the application's current status. Does nothing without a stored review
-        /// or application type.
+        /// create reviews at the application's current status (or the status code stored by InitView).
+        /// Does nothing without a stored review or status code, or without an application type.
         /// </summary>
         private Result RemoveTypesWithoutAccess(ref DataTablePager table)
         {
@@ -392,7 +395,8 @@ namespace Welririx.CDR.BusinessLicense
             if (t != null && this.VContext.Session[this.SessionApplTypeKey] != null)
             {
                 IReview oReview = (IReview)CompList.GetByID(m_Review);
-                if (oReview != null)
+                string sStatusCode = oReview != null ? oReview.LicenseApplication.BusinessLicenseStatus.Code : (string)this.VContext.Session[this.SessionApplStatusCode];
+                if (sStatusCode != null)
                 {
                     int nApplTypeKey = (int)this.VContext.Session[this.SessionApplTypeKey];
                     t.LicenseTypeKey = nApplTypeKey;
@@ -412,7 +416,7 @@ namespace Welririx.CDR.BusinessLicense
                         string[] checkCreateStatusAccess =
                         {
                             "CDR", "Business License", "Status Codes", "Review",
-                            "Create Review", "Create", "Status", oReview.LicenseApplication.BusinessLicenseStatus.Code
+                            "Create Review", "Create", "Status", sStatusCode
                         };
 
                         if (!CurrentUser.HasAccess(checkCreateAccess) && !CurrentUser.HasAccess(checkCreateStatusAccess))

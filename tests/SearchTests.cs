@@ -6,6 +6,7 @@ using Welririx.Core.Data;
 using Welririx.Search;
 using Welririx.UI.Web;
 using Welririx.UI.Web.Controls;
+using Welririx.UI.Web.Events;
 using Xunit;
 
 namespace LicenseReview.Tests
@@ -252,6 +253,104 @@ namespace LicenseReview.Tests
 			Assert.True(s.ReviewAppTypePopupClosed(gs).IsNoDataFound);
 			Assert.True(s.ReviewAppTypePopupClosed(false).IsNoDataFound);
 			Assert.Equal("FS", s.VContext.ControlValues["vsearch_ebReviewType"]);
+		}
+
+		// ---- 5. the review type picker ----
+
+		static Review Review(int key)
+		{
+			var r = new Review { ReviewKey = key };
+			Assert.True(r.LoadByKey().IsSuccess);
+			return r;
+		}
+
+		/// <summary>Opens the picker as the search window does: its grid and licence type column are on the page before InitialLoad.</summary>
+		static GridState OpenTypes(Platform p, out LicenseReviewTypePopupApplet t, out GridColumn gc, VisualApplet caller, EventDelegate back, params object[] args)
+		{
+			VisualApplet a;
+			Assert.True(p.Host.Create(typeof(LicenseReviewTypePopupApplet).FullName, caller, back, out a).IsSuccess);
+			t = (LicenseReviewTypePopupApplet)a;
+			var gs = ResultGrid(t, "vsearch_gReviewTypes", "ReviewType.ReviewTypeKey", "ReviewType.Code");
+			var page = new Page();
+			page.Controls.Add(gc = new GridColumn { ID = "gcLicenseType", HideAlways = true });
+			page.Show(t);
+			Assert.True(t.CallInitView(args).IsSuccess);
+			Assert.True(p.Show().IsSuccess);
+			return gs;
+		}
+
+		static object[] OpenTypes(Platform p, params object[] args)
+		{
+			LicenseReviewTypePopupApplet t;
+			GridColumn gc;
+			return Keys(OpenTypes(p, out t, out gc, null, null, args));
+		}
+
+		[Fact]
+		public void TypePickerOpenedForAReviewOffersItsLicenceTypesAndHandsBackTheChoice()
+		{
+			var p = new Platform();
+			var caller = p.Start<SearchLicenseReviewsApplet>();
+			object[] back = null;
+			LicenseReviewTypePopupApplet t;
+			GridColumn gc;
+			var gs = OpenTypes(p, out t, out gc, caller, v => { back = v; return Welririx.Core.Result.Success; }, true, Review(701), true, "", "");
+			Assert.Equal(new object[] { 201, 202 }, Keys(gs));
+			Assert.True(gc.HideAlways);
+			gs.Select(new object[] { 202 });
+			Assert.True(p.Rule(t, "OnSearchSelect").IsSuccess);
+			Assert.Equal("FS-FIRE", ((GridState)back[0]).SelectedRows[0].Cells["ReviewType.Code"].Value);
+			Assert.Same(caller, p.Top);
+		}
+
+		public static readonly object[][] Forms =
+		{
+			new object[] { new object[0], new int[0], true },
+			new object[] { new object[] { true }, new[] { 201, 202, 205, 206, 207 }, true },
+			new object[] { new object[] { true, new DBOperativeCollection { new IDOperativeByCommonID("CDR.BusinessLicense", "ReviewType.Code", ComparisonOperator.Like, "LQ") } }, new[] { 205, 206, 207 }, true },
+			new object[] { new object[] { true, 102 }, new[] { 205, 206, 207 }, false },
+			new object[] { new object[] { true, 102, 302 }, new[] { 207 }, false },
+			new object[] { new object[] { true, 101, "true" }, new[] { 201, 202, 203 }, false },
+			new object[] { new object[] { true, 101, true }, new[] { 201, 202 }, false },
+			new object[] { new object[] { true, 101, "ACTIVE", true }, new[] { 201, 202 }, false },
+			new object[] { new object[] { true, 1, "ACTIVE", true, true }, new[] { 201, 202, 203, 205, 206 }, true },
+			new object[] { new object[] { true, 1, false, true }, new int[0], true },
+		};
+
+		[Theory]
+		[MemberData(nameof(Forms))]
+		public void EveryTypePickerFormOpensAndFilters(object[] args, int[] expected, bool licenceTypeShown)
+		{
+			var p = new Platform();
+			LicenseReviewTypePopupApplet t;
+			GridColumn gc;
+			var gs = OpenTypes(p, out t, out gc, null, null, args);
+			Assert.Same(t, p.Top);
+			Assert.Equal(expected.Cast<object>(), Keys(gs));
+			Assert.Equal(licenceTypeShown, !gc.HideAlways);
+		}
+
+		[Theory]
+		[InlineData(true, new[] { 201, 202, 205, 206, 207 })]
+		[InlineData(false, new[] { 201, 202, 204, 205, 206, 207 })]
+		public void TypePickerEffectiveOnlyKeepsTypesInEffectToday(bool effectiveOnly, int[] expected)
+		{
+			var p = new Platform();
+			LicenseReviewTypePopupApplet t;
+			GridColumn gc;
+			var gs = OpenTypes(p, out t, out gc, null, null);
+			p.Post(t, "vsearch_ckEffectiveOnly", effectiveOnly);
+			Assert.True(p.Rule(t, "OnSearch").IsSuccess);
+			Assert.Equal(expected.Cast<object>(), Keys(gs));
+		}
+
+		[Fact]
+		public void TypePickerRestrictedDropsTypesTheUserMayNotCreate()
+		{
+			var p = new Platform("EMP02");
+			Assert.Equal(new object[] { 201, 202 }, OpenTypes(p, true, Review(701), false, "", ""));
+			Assert.Empty(OpenTypes(p, true, Review(701), true, "", ""));
+			Assert.Empty(OpenTypes(p, true, 101, "ACTIVE", true));
 		}
 
 		// ---- 6. pick a licence ----
