@@ -779,11 +779,10 @@ namespace Welririx.CDR.BusinessLicense
                     {
                         objReReview.IsAssigned = false;
                     }
-                    // The modal closes by naming SaveLicenseReview to run next; the flag is saved
-                    // after that call in the same request, so it must be set before that command
-                    // runs.
-                    eResult = CloseModalView("SaveLicenseReview");
+                    // The modal closes by naming SaveLicenseReview to run next, which reads the
+                    // flag, so the flag is saved first.
                     SaveStateValue("SaveReview", "true");
+                    eResult = CloseModalView("SaveLicenseReview");
                 }
             }
             return eResult;

@@ -1,0 +1,135 @@
+using System;
+using System.Linq;
+using Welririx.CDR;
+using Welririx.CDR.BusinessLicense;
+using Welririx.Core.Data;
+using Welririx.Search;
+using Welririx.UI.Web;
+using Welririx.UI.Web.Controls;
+using Welririx.UI.Web.Events;
+using Xunit;
+
+namespace LicenseReview.Tests
+{
+	public class CreateTests
+	{
+		/// <summary>Opens the create applet as its caller does, its page holding the licence and actual-time boxes.</summary>
+		static CreateLicenseReviewApplet Open(Platform p, VisualApplet parent, EventDelegate callback, params object[] args)
+		{
+			VisualApplet a;
+			Assert.True(p.Host.Start(typeof(CreateLicenseReviewApplet).FullName, parent, callback, args, out a).IsSuccess);
+			var page = new Page();
+			page.Controls.Add(new EditBox { ID = "ebLicenseNumber" });
+			page.Controls.Add(new EditBox { ID = "ebReviewActualTime" });
+			page.Show(a);
+			p.Show();
+			return (CreateLicenseReviewApplet)a;
+		}
+
+		/// <summary>Posts the create form as the page does: every box, bound ones into the review.</summary>
+		static void Fill(Platform p, VisualApplet a, string licence, string type, string result = "", string time = "", string description = "")
+		{
+			p.Post(a, "ebLicenseNumber", licence, "LicenseApplication.LicenseNumber");
+			p.Post(a, "ebReviewType", type, "Review.ReviewType.Code");
+			p.Post(a, "ebReviewDescription", description);
+			p.Post(a, "ebReviewResult", result, "Review.ReviewResult.Code");
+			p.Post(a, "ebResultBy", "", "Review.ResultBy.EmployeeID");
+			p.Post(a, "ebReviewActualTime", time, "Review.ActualTime");
+		}
+
+		static int Reviews => Store.Current.Table("Review").Rows.Count;
+
+		static string Validation(Platform p, string control) =>
+			p.Host.Commands.OfType<CmdSetValidationMsg>().Where(c => c.ControlId == control).Select(c => c.Message).LastOrDefault();
+
+		[Fact]
+		public void CreatesAReviewForALicenceAndClosesToTheParent()
+		{
+			var p = new Platform();
+			VisualApplet viewer;
+			p.Host.Start("Welririx.CDR.BusinessLicense.LicenseApplicationViewerApplet", null, null, new object[0], out viewer);
+			object[] back = null;
+			var lic = new LicenseApplication { LicenseNumber = "BL-1001" };
+			lic.LoadByID();
+			var a = Open(p, viewer, v => { back = v; return Welririx.Core.Result.Success; }, lic);
+			Assert.False(((EditBox)a.FindControl("ebLicenseNumber")).Enabled);
+			Fill(p, a, "BL-1001", "FS-HLTH", "PASS", "1.5");
+			Assert.True(p.Rule(a, "SaveLicenseReview").IsSuccess);
+			var row = p.Row("Review", 708);
+			Assert.Equal(new object[] { 401, 201, "PASS", "EMP01", 1.5 }, new[] { row["LicenseApplication"], row["ReviewType"], row["ReviewResult"], row["ResultBy"], row["ActualTime"] });
+			Assert.Equal(304, p.Row("LicenseApplication", 401)["ProcessState"]);
+			Assert.Equal("Successfully created Review #708", "" + back[4] + back[5]);
+			Assert.Same(viewer, p.Top);
+		}
+
+		[Fact]
+		public void StandaloneGoesOnToTheLicenceStatus()
+		{
+			var p = new Platform();
+			var a = Open(p, null, null, "BL-1001");
+			Fill(p, a, "BL-1001", "FS-FIRE");
+			Assert.True(p.Rule(a, "SaveLicenseReview").IsSuccess);
+			var status = Assert.IsType<ExternalApplet>(p.Top);
+			Assert.Equal("Welririx.CDR.BusinessLicense.LicenseApplicationStatusApplet", status.ExternalMoniker);
+			Assert.Equal("Successfully created Review #708", "" + status.Arguments[3] + status.Arguments[4]);
+			Assert.Equal(" ", p.Row("Review", 708)["ReviewResult"]);
+			Assert.Equal(302, p.Row("LicenseApplication", 401)["ProcessState"]);
+		}
+
+		[Fact]
+		public void AReReviewResultAsksForTheReReviewAndSchedulesIt()
+		{
+			var p = new Platform();
+			var a = Open(p, null, null, "BL-1001");
+			Fill(p, a, "BL-1001", "FS-HLTH", "REREV");
+			Assert.True(p.Rule(a, "SaveLicenseReview").IsSuccess);
+			Assert.True(p.Host.Top.Modal && p.Host.Top.Url.EndsWith("/LicenseReReview.aspx"));
+			Assert.Equal(7, Reviews);
+			p.Post(a, "ebIssuedDate", "2026-12-20", "ReReview.IssuedDateTime");
+			p.Post(a, "ebAssign", "EMP03", "ReReview.AssignedTo.EmployeeID");
+			Assert.True(p.Rule(a, "OnReReviewOkay").IsSuccess);
+			Assert.Equal("REREV", p.Row("Review", 708)["ReviewResult"]);
+			var next = p.Row("Review", 709);
+			Assert.Equal(new object[] { 201, "EMP03", new DateTime(2026, 12, 20) }, new[] { next["ReviewType"], next["AssignedTo"], next["IssuedDateTime"] });
+			Assert.Equal("Welririx.CDR.BusinessLicense.LicenseApplicationStatusApplet", ((ExternalApplet)p.Top).ExternalMoniker);
+		}
+
+		[Fact]
+		public void CancellingTheReReviewSavesNothing()
+		{
+			var p = new Platform();
+			var a = Open(p, null, null, "BL-1001");
+			Fill(p, a, "BL-1001", "FS-HLTH", "REREV");
+			p.Rule(a, "SaveLicenseReview");
+			Assert.True(p.Rule(a, "OnCancelClick").IsSuccess);
+			Assert.Same(a, p.Top);
+			Assert.False(p.Host.Top.Modal);
+			Assert.Equal(7, Reviews);
+		}
+
+		[Fact]
+		public void CreatesAReviewForAnEndorsement()
+		{
+			var p = new Platform();
+			var e = new Endorsement { PrimaryKey = 1601 };
+			e.LoadByKey();
+			var a = Open(p, null, null, e);
+			Fill(p, a, "BL-1002", "FS-ENDR");
+			Assert.True(p.Rule(a, "SaveLicenseReview").IsSuccess);
+			Assert.Equal(402, p.Row("Review", 708)["LicenseApplication"]);
+			var act = p.Row("EndorsementActivity", 1652);
+			Assert.Equal(new object[] { 1601, 708 }, new[] { act["Endorsement"], act["Review"] });
+		}
+
+		[Fact]
+		public void TheEmptyPageTakesATypedLicenceNumber()
+		{
+			var p = new Platform();
+			var a = Open(p, null, null);
+			Assert.True(((EditBox)a.FindControl("ebLicenseNumber")).Enabled);
+			Fill(p, a, "BL-2001", "LQ-INSP");
+			Assert.True(p.Rule(a, "SaveLicenseReview").IsSuccess);
+			Assert.Equal(new object[] { 403, 205 }, new[] { p.Row("Review", 708)["LicenseApplication"], p.Row("Review", 708)["ReviewType"] });
+		}
+	}
+}
