@@ -686,14 +686,13 @@ namespace Welririx.CDR.BusinessLicense
                                 {
                                     if (objGridCell.Column.Bind.CompareTo("ReviewType.Code") == 0)
                                     {
-                                        // Code, description and license number all go to the same
-                                        // target control, so with several bound columns the last
-                                        // one processed wins.
-                                        SetControlValue(sTargetId, objGridCell.Value.ToString());
+                                        // Code, description and license number each go to their
+                                        // own control.
+                                        SetControlValue("ebReviewType", objGridCell.Value.ToString());
                                     }
                                     else if (objGridCell.Column.Bind.CompareTo("ReviewType.Description") == 0)
                                     {
-                                        SetControlValue(sTargetId, objGridCell.Value.ToString());
+                                        SetControlValue("ebReviewDescription", objGridCell.Value.ToString());
                                     }
                                     else if (objGridCell.Column.Bind.CompareTo("ReviewType.ReviewTypeKey") == 0)
                                     {
@@ -711,7 +710,7 @@ namespace Welririx.CDR.BusinessLicense
                                     }
                                     else if (objGridCell.Column.Bind.CompareTo("LicenseApplication.LicenseNumber") == 0)
                                     {
-                                        SetControlValue(sTargetId, objGridCell.Value.ToString());
+                                        SetControlValue("ebLicenseNumber", objGridCell.Value.ToString());
                                     }
 
                                 }

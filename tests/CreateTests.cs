@@ -131,5 +131,41 @@ namespace LicenseReview.Tests
 			Assert.True(p.Rule(a, "SaveLicenseReview").IsSuccess);
 			Assert.Equal(new object[] { 403, 205 }, new[] { p.Row("Review", 708)["LicenseApplication"], p.Row("Review", 708)["ReviewType"] });
 		}
+
+		[Fact]
+		public void PickersFillTheLicenceTheReviewTypeAndTheResult()
+		{
+			var p = new Platform();
+			var a = Open(p, null, null);
+			Fill(p, a, "", "FS", description: "");
+			a.VContext.SourceID = "ebLicenseNumber";
+			p.Rule(a, "LicensesPopup");
+			var licences = (ExternalApplet)p.Top;
+			Assert.Equal("Welririx.CDR.BusinessLicense.LicensesPopupApplet", licences.ExternalMoniker);
+			licences.Return(p.Grid(licences, "g", new[] { "LicenseApplication.LicenseKey", "LicenseApplication.LicenseNumber" }, new object[] { 401, "BL-1001" }));
+			Assert.Equal("BL-1001", a.GetControlValue("ebLicenseNumber"));
+
+			a.VContext.SourceID = "ebReviewType";
+			p.Rule(a, "LicenseReviewTypePopup");
+			var types = Assert.IsType<LicenseReviewTypePopupApplet>(p.Top);
+			var gs = new GridState("vsearch_gReviewTypes", "ReviewType.ReviewTypeKey", "ReviewType.Code", "ReviewType.Description");
+			types.VContext.ControlValues[gs.ID] = gs;
+			types.VContext.ControlValues[SearchApplet.EditBoxGridName] = gs.ID;
+			p.Rule(types, "OnSearch");
+			Assert.Equal(new object[] { 201, 202 }, gs.Rows.Select(r => r.Key));
+			gs.Select(new object[] { 202 });
+			p.Rule(types, "OnSearchSelect");
+			Assert.Equal(new object[] { "FS-FIRE", "Fire safety inspection", 202 },
+				new[] { a.GetControlValue("ebReviewType"), a.GetControlValue("ebReviewDescription"), ((IReview)a.CompList.GetByID("Review")).ReviewType.ReviewTypeKey });
+
+			a.VContext.SourceID = "ebReviewResult";
+			p.Rule(a, "OnResultCodePopup");
+			var codes = (ExternalApplet)p.Top;
+			Assert.Equal(new object[] { CDRFilterCodeGroupType.ReviewResult, 202, "" }, codes.Arguments);
+			codes.Return("PASS");
+			Assert.Equal("PASS", ((IReview)a.CompList.GetByID("Review")).ReviewResult.Code);
+			Assert.True(p.Rule(a, "SaveLicenseReview").IsSuccess);
+			Assert.Equal(new object[] { 202, "PASS" }, new[] { p.Row("Review", 708)["ReviewType"], p.Row("Review", 708)["ReviewResult"] });
+		}
 	}
 }
