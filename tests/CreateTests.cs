@@ -27,11 +27,11 @@ namespace LicenseReview.Tests
 		}
 
 		/// <summary>Posts the create form as the page does: every box, bound ones into the review.</summary>
-		static void Fill(Platform p, VisualApplet a, string licence, string type, string result = "", string time = "", string description = "")
+		static void Fill(Platform p, VisualApplet a, string licence, string type, string result = "", string time = "")
 		{
 			p.Post(a, "ebLicenseNumber", licence, "LicenseApplication.LicenseNumber");
 			p.Post(a, "ebReviewType", type, "Review.ReviewType.Code");
-			p.Post(a, "ebReviewDescription", description);
+			p.Post(a, "ebReviewDescription", "");
 			p.Post(a, "ebReviewResult", result, "Review.ReviewResult.Code");
 			p.Post(a, "ebResultBy", "", "Review.ResultBy.EmployeeID");
 			p.Post(a, "ebReviewActualTime", time, "Review.ActualTime");
@@ -68,11 +68,15 @@ namespace LicenseReview.Tests
 			var p = new Platform();
 			var a = Open(p, null, null, "BL-1001");
 			Fill(p, a, "BL-1001", "FS-FIRE");
+			p.Post(a, "ebResultBy", "EMP03", "Review.ResultBy.EmployeeID");
+			p.Post(a, "ebScheduledDate", "2026-12-15", "Review.ScheduledDateTime");
 			Assert.True(p.Rule(a, "SaveLicenseReview").IsSuccess);
+			Assert.Equal("Fire safety inspection", a.GetControlValue("ebReviewDescription"));
 			var status = Assert.IsType<ExternalApplet>(p.Top);
 			Assert.Equal("Welririx.CDR.BusinessLicense.LicenseApplicationStatusApplet", status.ExternalMoniker);
 			Assert.Equal("Successfully created Review #708", "" + status.Arguments[3] + status.Arguments[4]);
-			Assert.Equal(" ", p.Row("Review", 708)["ReviewResult"]);
+			var row = p.Row("Review", 708);
+			Assert.Equal(new object[] { " ", " ", "EMP01" }, new[] { row["ReviewResult"], row["ResultBy"], row["ScheduledBy"] });
 			Assert.Equal(302, p.Row("LicenseApplication", 401)["ProcessState"]);
 		}
 
@@ -137,7 +141,7 @@ namespace LicenseReview.Tests
 		{
 			var p = new Platform();
 			var a = Open(p, null, null);
-			Fill(p, a, "", "FS", description: "");
+			Fill(p, a, "", "FS");
 			a.VContext.SourceID = "ebLicenseNumber";
 			p.Rule(a, "LicensesPopup");
 			var licences = (ExternalApplet)p.Top;
@@ -166,6 +170,40 @@ namespace LicenseReview.Tests
 			Assert.Equal("PASS", ((IReview)a.CompList.GetByID("Review")).ReviewResult.Code);
 			Assert.True(p.Rule(a, "SaveLicenseReview").IsSuccess);
 			Assert.Equal(new object[] { 202, "PASS" }, new[] { p.Row("Review", 708)["ReviewType"], p.Row("Review", 708)["ReviewResult"] });
+		}
+
+		[Fact]
+		public void ATypeCodeMatchingSeveralTypesOpensTheTypePicker()
+		{
+			var p = new Platform();
+			var a = Open(p, null, null, "BL-1001");
+			Fill(p, a, "BL-1001", "FS");
+			Assert.True(p.Rule(a, "SaveLicenseReview").IsSuccess);
+			Assert.IsType<LicenseReviewTypePopupApplet>(p.Top);
+			Assert.Equal(7, Reviews);
+		}
+
+		[Theory]
+		[InlineData("EMP01", "BL-1001", "FS-HLTH", "", "-1", "ebReviewActualTime", "NegativeActualTime")]
+		[InlineData("EMP01", "BL-1001", "FS-OLD", "", "", "ebReviewType", "InvalidReviewType")]
+		[InlineData("EMP01", null, "FS-OLD", "", "", "ebReviewType", "InvalidReviewType")]
+		[InlineData("EMP02", "BL-1001", "FS-HLTH", "", "", "ebReviewType", "InvalidUserAccessReviewType")]
+		[InlineData("EMP01", "BL-2001", "LQ-ZONE", "", "", "ebReviewType", "InvalidReviewTypeAccess")]
+		[InlineData("EMP01", "BL-1001", "FS-FIRE", "FAIL", "", "ebReviewResult", "InvalidResult")]
+		public void RefusedSavesShowWhyAndSaveNothing(string employee, string licence, string type, string result, string time, string control, string message)
+		{
+			var p = new Platform(employee);
+			var e = new Endorsement { PrimaryKey = 1601 };
+			e.LoadByKey();
+			var a = Open(p, null, null, licence ?? (object)e);
+			Fill(p, a, licence ?? "BL-1002", type, result, time);
+			p.Rule(a, "SaveLicenseReview");
+			string text;
+			Assert.True(Welririx.Core.ServerApplication.Strings.TryGet(message, out text));
+			Assert.Equal(text, Validation(p, control));
+			Assert.Same(a, p.Top);
+			Assert.Equal(7, Reviews);
+			Assert.Single(Store.Current.Table("EndorsementActivity").Rows);
 		}
 	}
 }
