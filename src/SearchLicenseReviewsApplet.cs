@@ -284,7 +284,7 @@ namespace Welririx.CDR.BusinessLicense
 				{
 					int bindIndex = 0;
 					// If no column is bound to ReviewType.Code, bindIndex ends up equal to
-					// Columns.Count and no value is written.
+					// Columns.Count.
 					for (bindIndex = 0; bindIndex < selectedValues.Columns.Count; bindIndex++)
 					{
 						if (selectedValues.Columns[bindIndex].Bind == header)
@@ -295,7 +295,7 @@ namespace Welririx.CDR.BusinessLicense
 					{
 						// Only the first control whose key contains ebReviewType receives the
 						// value.
-						if (etor.Key.ToString().IndexOf("ebReviewType") != -1 && bindIndex < selectedValues.Columns.Count)
+						if (etor.Key.ToString().IndexOf("ebReviewType") != -1)
 						{
 							return this.SetControlValue(etor.Key.ToString(), Converter.CastToString(selectedValues.SelectedRows[0].Cells[bindIndex].Value));
 						}

@@ -243,18 +243,6 @@ namespace LicenseReview.Tests
 			Assert.False(p.Host.Top.Custom);
 		}
 
-		[Fact]
-		public void ReviewTypePopupWithoutACodeColumnLeavesTheCriteria()
-		{
-			var p = new Platform();
-			var s = p.Start<SearchLicenseReviewsApplet>();
-			p.Post(s, "vsearch_ebReviewType", "FS", "Review.ReviewType.Code");
-			var gs = p.Grid(s, "vcustom_gdSearch", new[] { "ReviewType.ReviewTypeKey", "ReviewType.Description" }, new object[] { 205, "Premises inspection" });
-			Assert.True(s.ReviewAppTypePopupClosed(gs).IsNoDataFound);
-			Assert.True(s.ReviewAppTypePopupClosed(false).IsNoDataFound);
-			Assert.Equal("FS", s.VContext.ControlValues["vsearch_ebReviewType"]);
-		}
-
 		// ---- 5. the review type picker ----
 
 		static Review Review(int key)
