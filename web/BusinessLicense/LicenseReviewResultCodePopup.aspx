@@ -3,9 +3,9 @@
 <wx:EditBox ID="ebResultCode" runat="server" Text="Code"/>
 <wx:EditBox ID="ebCodeDesc" runat="server" Text="Description"/>
 <wx:CheckBox ID="ckEffectiveOnly" runat="server" Text="Effective only" Checked="true"/>
-<wx:Grid ID="gReviewResult" runat="server" MultiSelect="false" KeyColumn="Code">
-<wx:GridColumn ID="gcCode" runat="server" Text="Code" Bind="Code"/>
-<wx:GridColumn ID="gcDescription" runat="server" Text="Description" Bind="Description"/>
+<wx:Grid ID="gReviewResult" runat="server" MultiSelect="false" KeyColumn="ReviewResult.Code">
+<wx:GridColumn ID="gcCode" runat="server" Text="Code" Bind="ReviewResult.Code"/>
+<wx:GridColumn ID="gcDescription" runat="server" Text="Description" Bind="ReviewResult.Description"/>
 </wx:Grid>
 <wx:NavigationBar ID="NBTradeReviewResultCodePopup" runat="server">
 <wx:Button ID="btSearch" runat="server" Text="Search" Rule="OnSearchCodes"/>
