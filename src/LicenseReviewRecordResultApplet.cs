@@ -1406,7 +1406,7 @@ namespace Welririx.CDR.BusinessLicense
             {
                 Result result = Result.Success;
 
-                GridState gs = FindGridState("gridLicenseReviewDetails");
+                GridState gs = FindGridState("gridReviewDetails");
 
                 if (gs != null)
                 {
@@ -1803,7 +1803,7 @@ namespace Welririx.CDR.BusinessLicense
 
                     // Problems
                     CanView = this.CurrentUser.HaveAccRight(tpPath + "View Problems" + "/" + "View Problems" + "/" + "View Problems",
-                                                            statusPath + "View Problems" + "/" + "View Problems" + "/" + "View" + "/" + "Status" + "/" + review.LicenseApplication.BusinessLicenseStatus);
+                                                            statusPath + "View Problems" + "/" + "View Problems" + "/" + "View" + "/" + "Status" + "/" + review.LicenseApplication.BusinessLicenseStatus.Code);
                     result = result + this.Page.AddCommand(new CmdShowTab("tpResultInfo", "tpgProblems", CanView));
                 }
                 return result;
