@@ -206,9 +206,9 @@ namespace Welririx.CDR.BusinessLicense
 								result += ServerApplication.Strings.LoadLocalString(ref msg, this, "LoadFailedMSG");
 
 								// If the message text itself cannot be loaded, this review is
-								// skipped, but result is already failed, so the window still does
-								// not open.
-								if(!result.IsSuccess)
+								// skipped, but result then holds that failure, so the window still
+								// does not open.
+								if(msg.Length == 0)
 								{
 									continue;
 								}
@@ -356,7 +356,7 @@ namespace Welririx.CDR.BusinessLicense
 						//If the ResultBy is empty get the user name and row update date time
 						if (string.IsNullOrWhiteSpace(review.ResultBy.EmployeeID))
 						{
-							rev.ResultBy.EmployeeID = this.CurrentUser.Employee.EmployeeID;
+							review.ResultBy.EmployeeID = this.CurrentUser.Employee.EmployeeID;
 						}
 					}
 
