@@ -373,7 +373,7 @@ namespace Welririx.CDR.BusinessLicense
                 outstandingReviewClause.Add<IReview>(x => x.LicenseApplication.GracePeriodExpireDate == null);
                 // The nest joins its two conditions with OR and attaches the group with AND,
                 // giving AssignedTo AND NoResult AND (expiry after today OR expiry null).
-                dbOps.Add(new IDOpNestCollection(outstandingReviewClause, Concatinator.and, Concatinator.or));
+                dbOps.Add(new IDOpNestCollection(outstandingReviewClause, Concatinator.or, Concatinator.and));
 				
 				DataSource m_ds = new DataSource();
 				if (m_ds != null)
