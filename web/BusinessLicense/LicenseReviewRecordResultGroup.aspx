@@ -11,6 +11,5 @@
 <wx:NavigationBar ID="nbReviewResults" runat="server">
 <wx:Button ID="nbSave" runat="server" Text="Save" Rule="OnRecordResultSave"/>
 <wx:Button ID="btClose" runat="server" Text="Close" Rule="CloseGroupView"/>
-<wx:Button ID="btCancel" runat="server" Text="Cancel" Rule="OnCancelClick"/>
 </wx:NavigationBar>
 </form></body></html>
