@@ -426,7 +426,7 @@ namespace Welririx.UI.Web.Controls
 				if (Navigated) { Leave(Host.CurrentUrl); return; }
 				KeepChanges();
 				left = Carry(left.Concat(Host.Commands).ToList());
-				foreach (var g in All<Grid>()) if (g.State != null && g.State.BoundDataUpdated) g.State.Refresh(true);
+				foreach (var g in All<Grid>()) if (g.State != null && (g.Bind != null || g.State.BoundDataUpdated)) g.State.Refresh(true);
 				Fill();
 				foreach (var g in All<Grid>()) g.State = StateOf(g);
 			}
