@@ -85,6 +85,8 @@ namespace Welririx.UI.Web.Controls
 		bool leaving;
 		readonly Dictionary<Control, VisualApplet> contained = new Dictionary<Control, VisualApplet>();
 		readonly Dictionary<Control, string> snapshot = new Dictionary<Control, string>();
+		/// <summary>Applets just started in containers: their first load runs after the load or rule that started them.</summary>
+		readonly List<VisualApplet> startedContained = new List<VisualApplet>();
 
 		static string Shown(Control c) => c.Visible + "|" + (c as WxControl)?.Enabled + "|" + (c as WxControl)?.Required + "|" + (c as GridColumn)?.HideAlways;
 
@@ -201,6 +203,7 @@ namespace Welririx.UI.Web.Controls
 					View.Shown = true;
 					Check(Applet.CallInitialLoad());
 				}
+				LoadStartedContained();
 			}
 			catch (Exception ex) { Fail(ex); }
 			if (Navigated) Leave(Host.CurrentUrl);
@@ -310,8 +313,13 @@ namespace Welririx.UI.Web.Controls
 			{
 				Register(uc);
 				Check(cva.InitViewEx(Binding.Get(parent.CompList, ucc.KeyBind), ucc));
-				Check(child.CallInitialLoad());
+				startedContained.Add(child);
 			}
+		}
+
+		void LoadStartedContained()
+		{
+			for (; startedContained.Count > 0; startedContained.RemoveAt(0)) Check(startedContained[0].CallInitialLoad());
 		}
 
 		// ---- a post back ----
@@ -423,6 +431,7 @@ namespace Welririx.UI.Web.Controls
 					pane.CurrentTab = current.ID;
 					if (current.LoadedPath == null) RunTab(pane, current);
 				}
+				LoadStartedContained();
 				if (Navigated) { Leave(Host.CurrentUrl); return; }
 				KeepChanges();
 				left = Carry(left.Concat(Host.Commands).ToList());
@@ -448,7 +457,8 @@ namespace Welririx.UI.Web.Controls
 
 		/// <summary>
 		/// Carries out queued commands. One that sets how a control shows is kept with the view it was
-		/// queued for and carried out again whenever that view renders. Returns those this page could not carry out.
+		/// queued for and carried out again whenever that view renders; what they set is no direct change of the
+		/// applet's to keep. Returns those this page could not carry out.
 		/// </summary>
 		List<Command> Carry(List<Command> commands)
 		{
@@ -460,6 +470,7 @@ namespace Welririx.UI.Web.Controls
 				if (!c.Apply(this)) left.Add(c);
 			}
 			if (View != null) foreach (var c in View.Sticky.Values.ToList()) c.Apply(this);
+			foreach (var c in snapshot.Keys.ToList()) snapshot[c] = Shown(c);
 			return left;
 		}
 
