@@ -506,7 +506,7 @@ namespace Welririx.UI.Web
 			return r;
 		}
 
-		/// <summary>Deletes the grid's marked rows through their components and refreshes it.</summary>
+		/// <summary>Deletes the grid's marked rows through their components and refreshes it; the marks stay for a caller walking them.</summary>
 		protected Result DeleteGridRows(GridState gs)
 		{
 			var r = Result.Success;
@@ -515,7 +515,6 @@ namespace Welririx.UI.Web
 				var c = gs.FindComponent(key) as IComponent;
 				r += c == null ? Result.NoDataFound : c.Delete();
 			}
-			gs.DeletedKeys.Clear();
 			return r + gs.Refresh(false);
 		}
 		protected virtual Result DeleteGridRows(GridState gs, string compID) => DeleteGridRows(gs);

@@ -43,6 +43,8 @@ namespace Welririx.Core.Business
 		string autoLoadColumn;
 		object loadedBy;
 		bool loading;
+		/// <summary>Set when the row is deleted: the component then leaves the collections it is in.</summary>
+		internal bool Deleted;
 
 		protected Component(string table) { tableName = table; }
 
@@ -131,7 +133,7 @@ namespace Welririx.Core.Business
 			values.Clear();
 			foreach (var kv in row) values[kv.Key] = kv.Value;
 			refs.Clear(); collections.Clear(); setColumns.Clear();
-			IsLoaded = true;
+			IsLoaded = true; Deleted = false;
 			if (autoLoadColumn != null) loadedBy = values[autoLoadColumn];
 		}
 
@@ -216,7 +218,7 @@ namespace Welririx.Core.Business
 		{
 			var t = Table;
 			int n = t.Rows.RemoveAll(r => Store.Same(r[t.Key], PrimaryKey));
-			IsLoaded = false;
+			IsLoaded = false; Deleted = n > 0;
 			return n == 0 ? Result.NoDataFound : Result.Success;
 		}
 
@@ -262,7 +264,7 @@ namespace Welririx.Core.Business
 
 		List<T> Items
 		{
-			get { if (!IsLoaded && ownerColumn != null && Component.HasValue(PrimaryKey)) Load(); return items; }
+			get { if (!IsLoaded && ownerColumn != null && Component.HasValue(PrimaryKey)) Load(); items.RemoveAll(c => c.Deleted); return items; }
 		}
 
 		Result Fill(Func<Dictionary<string, object>, bool> where)
