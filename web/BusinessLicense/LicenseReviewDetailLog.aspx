@@ -7,5 +7,7 @@
 <wx:GridColumn ID="gcDate" runat="server" Text="Date" Bind="LogDateTime"/>
 <wx:GridColumn ID="gcDescription" runat="server" Text="Change" Bind="Description"/>
 </wx:Grid>
-<wx:NavigationBar ID="NBLicenseReviewDetailLog" runat="server"/>
+<wx:NavigationBar ID="NBLicenseReviewDetailLog" runat="server">
+<wx:Button ID="button1" runat="server" Text="Close" Rule="CloseView"/>
+</wx:NavigationBar>
 </form></body></html>
