@@ -114,9 +114,8 @@ namespace Welririx.CDR.BusinessLicense
 			{
 				IReview review = (IReview)CompList.GetByID(m_TradeReview);
 				review.Clear();
-				// Sets the key on the Logs sub-object, whereas InitViewEx sets ReviewKey directly
-				// before LoadByKey.
-				review.Logs.Review = (int)key;
+				// Sets ReviewKey before LoadByKey, as InitViewEx does.
+				review.ReviewKey = (int)key;
 				result = review.LoadByKey();
 			}
 

@@ -1044,7 +1044,7 @@ namespace Welririx.CDR.BusinessLicense
 			//We're doing a save within the popup and doing a refresh on the grid which will
 			//clear the grid component so the popup doesn't know about the updated data.  We need
 			//to ensure it does update the grid by adding the new detail.
-			GridState gLicenseDetails = this.FindGridState("gridLicenseReviewDetails");
+			GridState gLicenseDetails = this.FindGridState("gridReviewDetails");
 			// The duplicate check runs only for detail type keys above 1. A key of 1 or less
 			// always goes on to be added.
 			if (gLicenseDetails != null && val.Length > 2 && val[2].ToString().Length > 0)
@@ -1554,7 +1554,7 @@ namespace Welririx.CDR.BusinessLicense
 				//Note: Record Results has its own access path.
 				bResult = this.CurrentUser.HaveAccRight(accessPath + "Record Results",
 							"CDR/Business License/Status Codes/Review/View Review/Action Menu/Record Results/Status/" + lrevRev.LicenseApplication.BusinessLicenseStatus.Code);
-				r += this.Page.AddCommand(new CmdSetActionButtonCommandsVisibility("btAction", true, "mcLicenseRecordResults", bResult));
+				r += this.Page.AddCommand(new CmdSetActionButtonCommandsVisibility("btAction", true, "mcPlanRecordResults", bResult));
 			}
 			return r;
 		}
@@ -2004,11 +2004,11 @@ namespace Welririx.CDR.BusinessLicense
 				if (gridState.SelectedKeys.Length == 1)
 				{
 					//Only one record is selected.
-					base.CallChildApplet("Welririx.CDR.CodeEnforcement.CaseReviewRecordResultApplet", new EventDelegate(this.ReloadInfoViewer), gridState.SelectedRows[0].Cells["ReviewKey"].Value);
+					base.CallChildApplet("Welririx.CDR.BusinessLicense.LicenseReviewRecordResultApplet", new EventDelegate(this.ReloadInfoViewer), gridState.SelectedRows[0].Cells["ReviewKey"].Value);
 				}
 				else
 				{
-					base.CallChildApplet("Welririx.CDR.CodeEnforcement.CaseReviewRecordResultGroupApplet", new EventDelegate(this.ReloadInfoViewer), (object[])gridState.SelectedKeys);
+					base.CallChildApplet("Welririx.CDR.BusinessLicense.LicenseReviewRecordResultGroupApplet", new EventDelegate(this.ReloadInfoViewer), (object[])gridState.SelectedKeys);
 				}
 			}
 			else
