@@ -96,8 +96,9 @@ namespace LicenseReview.Tests
 			var uc = new UserControl { ID = "vuccLog" };
 			uc.Controls.Add(grid = new Grid { ID = "gEventLog" });
 			ucc.Controls.Add(uc);
-			new Page().Controls.Add(ucc);
-			((Page)ucc.Page).Show(a);
+			var page = new Page();
+			page.Controls.Add(ucc);
+			page.Show(a);
 			Assert.True(((ContainedVisualApplet)a).InitViewEx(key, ucc).IsSuccess);
 			Assert.True(a.CallInitialLoad().IsSuccess);
 			return (LicenseReviewLogGridApplet)a;
@@ -153,10 +154,11 @@ namespace LicenseReview.Tests
 			var p = new Platform();
 			LicenseReviewViewer page;
 			var v = Viewer(p, out page, 701);
-			foreach (var t in Tabs.Where(t => t[0] != "tabPage7"))
+			// The log tab has no method: InitialLoad fills it.
+			var filled = Tabs.Where(t => t[0] != "tabPage7").ToList();
+			foreach (var t in filled)
 				Assert.True(p.Rule(v, t[1], t[0]).IsSuccess, t[1]);
-			Assert.Equal(Tabs.Where(t => t[0] != "tabPage7").Select(t => "~/BusinessLicense/" + t[2] + ".ascx"),
-				Tabs.Where(t => t[0] != "tabPage7").Select(t => p.Host.Top.Contents["tpReviewApplInfo|" + t[0]]));
+			Assert.Equal(filled.Select(t => "~/BusinessLicense/" + t[2] + ".ascx"), filled.Select(t => p.Host.Top.Contents["tpReviewApplInfo|" + t[0]]));
 			foreach (var g in new[] { "gridLicenseDetails", "gridReviewDetails" })
 				Assert.True(Find<Grid>(page, g).CanView && Find<Grid>(page, g).CanAdd && Find<Grid>(page, g).CanDelete, g);
 			Assert.Equal(new object[] { true, true, true }, new[] { "CanView", "CanAdd", "CanDelete" }.Select(a => Find<AttachmentsCtl>(page, "AttachmentsCtl1").ClientAttributes[a]));
@@ -308,7 +310,7 @@ namespace LicenseReview.Tests
 			Assert.False(p.Host.Commands.OfType<CmdSetInternalButtonDisabled>().Last().Disabled);
 			Assert.True(p.Rule(popup, "OnGridSelected").IsSuccess);
 			Assert.Same(v, p.Top);
-			Assert.Single(Store.Current.Table("ReviewDetail").Rows.Where(r => Store.Same(r["Review"], 701) && Store.Same(r["ReviewDetailType"], 902)));
+			Assert.Single(Store.Current.Table("ReviewDetail").Rows, r => Store.Same(r["Review"], 701) && Store.Same(r["ReviewDetailType"], 902));
 			Assert.Equal(new object[] { "Kitchen checklist", "Seating count" }, details.Rows.Select(r => r.Cells[0].Value));
 		}
 
