@@ -531,6 +531,7 @@ namespace Welririx.UI.Web.Controls
 		public CmdInvokeMethod(string controlId, string method) { ControlId = controlId; Method = method; }
 		public string ControlId { get; }
 		public string Method { get; }
+		public override string StickyKey => "invoke|" + ControlId + "|" + Method;
 		public override bool Apply(Page page)
 		{
 			var c = page.FindDecorated(ControlId, null);
