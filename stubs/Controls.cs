@@ -298,9 +298,19 @@ namespace Welririx.UI.Web.Controls
 	/// <summary>The attachments of the bound component, with the rights to view, add and delete them.</summary>
 	public class AttachmentsCtl : WxControl
 	{
-		public int ViewAccessId { set { ClientAttributes["CanView"] = Grid.Right(value); } }
-		public int DeleteAccessId { set { ClientAttributes["CanDelete"] = Grid.Right(value); } }
-		public int AddAccessId { set { ClientAttributes["CanAdd"] = Grid.Right(value); } }
+		public int ViewAccessId { set { Allow("CanView", value); } }
+		public int DeleteAccessId { set { Allow("CanDelete", value); } }
+		public int AddAccessId { set { Allow("CanAdd", value); } }
+
+		/// <summary>Sets a right from an access id, shows it, and keeps it for the later requests of the view.</summary>
+		void Allow(string attribute, int accessId)
+		{
+			ClientAttributes[attribute] = Grid.Right(accessId);
+			RefreshButtonAccess();
+			var page = Page as Page;
+			page?.Keep(new CmdSetControlAttribute(Key, attribute, ClientAttributes[attribute]));
+			page?.Keep(new CmdInvokeMethod(Key, "RefreshButtonAccess"));
+		}
 		internal IEnumerable Items;
 		string shown = "";
 

@@ -107,7 +107,7 @@ namespace Welririx.UI.Web.Controls
 			}
 		}
 
-		void Keep(Command c) { if (View != null) View.Sticky[c.StickyKey] = c; }
+		internal void Keep(Command c) { if (View != null) View.Sticky[c.StickyKey] = c; }
 
 		public string HeaderTitle { get; set; }
 		public AppletHost Host { get; set; }
