@@ -1,4 +1,5 @@
 <%@ Page Language="C#" Inherits="Welririx.UI.Web.Host.SearchPage" %>
+<%-- Stand-in for the maker's host program (see stubs/Host.cs). --%>
 <html><head><title>Search</title></head><body><form runat="server">
 <wx:UserControlContainer ID="search" runat="server"/>
 <wx:UserControlContainer ID="custom" runat="server"/>
