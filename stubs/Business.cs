@@ -343,7 +343,6 @@ namespace Welririx.Core.Business
 		public IComponent GetByID(string id) => items.FirstOrDefault(kv => kv.Key == id).Value as IComponent;
 		public T GetById<T>(string id) => (T)(object)GetByID(id);
 		public object this[string id] => items.FirstOrDefault(kv => kv.Key == id).Value;
-		public IEnumerable<string> Ids => items.Select(kv => kv.Key);
 		public Result Clear() { items.Clear(); return Result.Success; }
 
 		public IEnumerator<object> GetEnumerator() => items.Select(kv => kv.Value).GetEnumerator();

@@ -78,6 +78,15 @@ namespace LicenseReview.Tests
 			return gs;
 		}
 
+		/// <summary>A search window's result grid as the page registers it (review key and result code unless other binds are given).</summary>
+		public static GridState SearchGrid(VisualApplet s, string id = "vsearch_gTradeReviews", params string[] binds)
+		{
+			var gs = new GridState(id, binds.Length > 0 ? binds : new[] { "Review.ReviewKey", "Review.ReviewResult.Code" });
+			s.VContext.ControlValues[gs.ID] = gs;
+			s.VContext.ControlValues[Welririx.Search.SearchApplet.EditBoxGridName] = gs.ID;
+			return gs;
+		}
+
 		public IEnumerable<string> Messages => Host.Commands.OfType<CmdShowMessageBox>().Select(m => m.Message);
 		public VisualApplet Top => Host.Top?.Applet;
 		public Dictionary<string, object> Row(string table, object key) => Store.Current.Table(table).Find(Store.Current.Table(table).Key, key);

@@ -71,14 +71,6 @@ namespace LicenseReview.Tests
 		static string Recorded(Platform p, int review) => (string)p.Row("Review", review)["ReviewResult"];
 		static string Url(Platform p) => p.Host.Top?.Url;
 
-		static GridState SearchGrid(VisualApplet s)
-		{
-			var gs = new GridState("vsearch_gTradeReviews", "Review.ReviewKey", "Review.ReviewResult.Code");
-			s.VContext.ControlValues[gs.ID] = gs;
-			s.VContext.ControlValues[SearchApplet.EditBoxGridName] = gs.ID;
-			return gs;
-		}
-
 		// ---- one review ----
 
 		[Fact]
@@ -172,7 +164,7 @@ namespace LicenseReview.Tests
 		{
 			var p = new Platform();
 			var s = p.Start<LicenseReviewRecordResultSearchApplet>("BL-1001");
-			var gs = SearchGrid(s);
+			var gs = Platform.SearchGrid(s);
 			p.Rule(s, "PerformSearch");
 			gs.Select(new object[] { 707 });
 			Rule(p, s, "OnRecordResult");
@@ -292,7 +284,7 @@ namespace LicenseReview.Tests
 		{
 			var p = new Platform();
 			var s = p.Start<LicenseReviewRecordResultSearchApplet>("BL-1001");
-			var gs = SearchGrid(s);
+			var gs = Platform.SearchGrid(s);
 			p.Rule(s, "PerformSearch");
 			gs.Select(new object[] { 701 });
 			Rule(p, s, "OnRecordResult");
@@ -378,7 +370,7 @@ namespace LicenseReview.Tests
 
 			p = new Platform();
 			var s = p.Start<LicenseReviewRecordResultSearchApplet>("BL-1001");
-			var gs = SearchGrid(s);
+			var gs = Platform.SearchGrid(s);
 			p.Rule(s, "PerformSearch");
 			gs.Select(new object[] { 701, 707 });
 			p.Rule(s, "OnRecordResult");
@@ -457,7 +449,7 @@ namespace LicenseReview.Tests
 		{
 			var p = new Platform();
 			var s = p.Start<LicenseReviewRecordResultSearchApplet>("BL-1001");
-			var gs = SearchGrid(s);
+			var gs = Platform.SearchGrid(s);
 			Assert.True(p.Rule(s, "PerformSearch").IsSuccess);
 			Assert.Equal(new object[] { 701, 707 }, Keys(gs));
 			gs.Select(new object[] { 701 });
@@ -478,7 +470,7 @@ namespace LicenseReview.Tests
 			p.Row("Review", 702)["ReviewResult"] = null;
 			p.Row("Review", 703)["ReviewResult"] = "";
 			var s = p.Start<LicenseReviewRecordResultSearchApplet>();
-			var gs = SearchGrid(s);
+			var gs = Platform.SearchGrid(s);
 			p.Rule(s, "PerformSearch");
 			Assert.Equal(new object[] { 701, 702, 703, 704, 705, 707 }, Keys(gs));
 		}
@@ -488,7 +480,7 @@ namespace LicenseReview.Tests
 		{
 			var p = new Platform();
 			var s = p.Start<LicenseReviewRecordResultSearchApplet>("BL-1001");
-			var gs = SearchGrid(s);
+			var gs = Platform.SearchGrid(s);
 			p.Rule(s, "PerformSearch");
 			p.Rule(s, "OnRecordResult");
 			Assert.Equal(new[] { "No reviews are selected in the grid." }, p.Messages);
@@ -520,7 +512,7 @@ namespace LicenseReview.Tests
 		{
 			var p = new Platform();
 			var s = p.Start<LicenseReviewRecordResultSearchApplet>();
-			var gs = SearchGrid(s);
+			var gs = Platform.SearchGrid(s);
 			p.Post(s, "vsearch_ebGroupName", "Harb");
 			s.VContext.SourceID = "vsearch_ebGroupName";
 			p.Rule(s, "OnGroupNamePopup");

@@ -15,22 +15,13 @@ namespace LicenseReview.Tests
 	{
 		const string GridBinds = "Review.ReviewKey";
 
-		/// <summary>The result grid as the search window registers it.</summary>
-		static GridState ResultGrid(SearchApplet s, string id = "vsearch_gTradeReviews", params string[] binds)
-		{
-			var gs = new GridState(id, binds.Length > 0 ? binds : new[] { GridBinds, "Review.ReviewResult.Code" });
-			s.VContext.ControlValues[gs.ID] = gs;
-			s.VContext.ControlValues[SearchApplet.EditBoxGridName] = gs.ID;
-			return gs;
-		}
-
 		static object[] Keys(GridState gs) => gs.Rows.Select(r => r.Key).ToArray();
 
 		/// <summary>A search with its result grid filled and the given reviews selected.</summary>
 		static SearchLicenseReviewsApplet Searched(Platform p, out GridState gs, params object[] selected)
 		{
 			var s = p.Start<SearchLicenseReviewsApplet>();
-			gs = ResultGrid(s);
+			gs = Platform.SearchGrid(s);
 			Assert.True(p.Rule(s, "PerformSearch").IsSuccess);
 			gs.Select(selected);
 			return s;
@@ -43,7 +34,7 @@ namespace LicenseReview.Tests
 		{
 			var p = new Platform();
 			var s = p.Start<SearchLicenseReviewsApplet>();
-			var gs = ResultGrid(s);
+			var gs = Platform.SearchGrid(s);
 			p.Post(s, "vsearch_cbUnassignedOnly", true);
 			p.Post(s, "vsearch_cbNoResultRecorded", true);
 			Assert.True(p.Rule(s, "PerformSearch").IsSuccess);
@@ -60,7 +51,7 @@ namespace LicenseReview.Tests
 		{
 			var p = new Platform();
 			var s = p.Start<SearchLicenseReviewsApplet>();
-			var gs = ResultGrid(s);
+			var gs = Platform.SearchGrid(s);
 			p.Post(s, "vsearch_ebReviewType", type, "Review.ReviewType.Code");
 			p.Post(s, "vsearch_cbUnassignedOnly", unassigned);
 			p.Post(s, "vsearch_cbNoResultRecorded", noResult);
@@ -258,7 +249,7 @@ namespace LicenseReview.Tests
 			VisualApplet a;
 			Assert.True(p.Host.Create(typeof(LicenseReviewTypePopupApplet).FullName, caller, back, out a).IsSuccess);
 			t = (LicenseReviewTypePopupApplet)a;
-			var gs = ResultGrid(t, "vsearch_gReviewTypes", "ReviewType.ReviewTypeKey", "ReviewType.Code");
+			var gs = Platform.SearchGrid(t, "vsearch_gReviewTypes", "ReviewType.ReviewTypeKey", "ReviewType.Code");
 			var page = new Page();
 			page.Controls.Add(gc = new GridColumn { ID = "gcLicenseType", HideAlways = true });
 			page.Show(t);
@@ -348,7 +339,7 @@ namespace LicenseReview.Tests
 		{
 			var p = new Platform();
 			var s = p.Start<SearchLicenseReviewsApplet>();
-			var gs = ResultGrid(s);
+			var gs = Platform.SearchGrid(s);
 			p.Post(s, "vsearch_ebLicenseNumber", "", "Review.LicenseApplication.LicenseNumber");
 			s.VContext.SourceID = "vsearch_ebLicenseNumber";
 			Assert.True(p.Rule(s, "LicensesPopup").IsSuccess);
