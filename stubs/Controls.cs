@@ -28,6 +28,9 @@ namespace Welririx.UI.Web.Controls
 		public Hashtable ClientAttributes { get; } = new Hashtable();
 
 		protected static string E(object o) => HttpUtility.HtmlEncode(Converter.CastToString(o));
+		/// <summary>A value as the controls show it: a date by its day (and time when it has one), a blank date empty.</summary>
+		internal static string Shown(object v) =>
+			v is DateTime d ? (d == DateTime.MinValue ? "" : d.ToString(d.TimeOfDay.Ticks == 0 ? "yyyy-MM-dd" : "yyyy-MM-dd HH:mm")) : Converter.CastToString(v);
 		protected string Key => Welririx.UI.Web.Controls.Page.Decorate(this);
 		protected void RenderRuleButton(HtmlTextWriter w, string rule, string caption, string source)
 		{
@@ -53,7 +56,7 @@ namespace Welririx.UI.Web.Controls
 		protected override void Render(HtmlTextWriter w)
 		{
 			w.Write("<label>{0}{1} ", E(Text), Required ? "*" : "");
-			string value = Value is DateTime d ? (d == DateTime.MinValue ? "" : d.ToString(d.TimeOfDay.Ticks == 0 ? "yyyy-MM-dd" : "yyyy-MM-dd HH:mm")) : Converter.CastToString(Value);
+			string value = Shown(Value);
 			if (Rows > 1) w.Write("<textarea name=\"{0}\" rows=\"{1}\"{3}>{2}</textarea>", Key, Rows, E(value), Enabled ? "" : " disabled");
 			else w.Write("<input type=\"text\" name=\"{0}\" value=\"{1}\"{2}>", Key, E(value), Enabled ? "" : " disabled");
 			w.Write("</label>");
@@ -248,10 +251,11 @@ namespace Welririx.UI.Web.Controls
 			return user.GetAccPath(accessId, ref path).IsSuccess && user.HaveAccRight(path);
 		}
 
+		/// <summary>A column of the markup goes into Columns and among the controls, where FindControl finds it.</summary>
 		protected override void AddParsedSubObject(object obj)
 		{
 			if (obj is GridColumn c) Columns.Add(c);
-			else base.AddParsedSubObject(obj);
+			base.AddParsedSubObject(obj);
 		}
 
 		/// <summary>Shows the rows of a result table.</summary>
@@ -278,7 +282,7 @@ namespace Welririx.UI.Web.Controls
 				foreach (var c in cols)
 				{
 					var cell = row.Cells.ByColumn(c);
-					string text = cell?.Value is DateTime d ? (d == DateTime.MinValue ? "" : d.ToString(d.TimeOfDay.Ticks == 0 ? "yyyy-MM-dd" : "yyyy-MM-dd HH:mm")) : Converter.CastToString(cell?.Value);
+					string text = Shown(cell?.Value);
 					if (c.Zoom != null) w.Write("<td><button type=\"submit\" name=\"__zoom\" value=\"{0}|{1}|{2}\">{3}</button></td>", Key, k, E(c.ID ?? c.Bind), E(text));
 					else w.Write("<td>{0}</td>", E(text));
 				}
@@ -291,6 +295,7 @@ namespace Welririx.UI.Web.Controls
 			if (AddRule != null && (gs?.CanAdd ?? CanAdd)) w.Write("<button type=\"submit\" name=\"__grid\" value=\"{0}|add\">Add</button> ", Key);
 			if (ChangeRule != null && (gs?.CanEdit ?? CanEdit)) w.Write("<button type=\"submit\" name=\"__grid\" value=\"{0}|change\">Change</button> ", Key);
 			if (gs?.CanDelete ?? CanDelete) w.Write("<button type=\"submit\" name=\"__grid\" value=\"{0}|delete\">Delete selected</button> ", Key);
+			RenderMessage(w);
 			w.Write("</div>");
 		}
 	}
@@ -498,7 +503,13 @@ namespace Welririx.UI.Web.Controls
 
 	public class CmdUpdateRecordSuccess : Command
 	{
-		public override bool Apply(Page page) { page.Messages.Add("Record updated."); page.EditMode = false; return true; }
+		public override bool Apply(Page page)
+		{
+			page.Messages.Add("Record updated.");
+			page.EditMode = false;
+			(View?.Applet ?? page.Applet).IsClean = true;
+			return true;
+		}
 	}
 
 	public class CmdSetValidationMsg : Command

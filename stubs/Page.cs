@@ -335,7 +335,7 @@ namespace Welririx.UI.Web.Controls
 				var owner = Owner(c);
 				owner.VContext.ControlValues[key] = value;
 				object old;
-				if (c.Bind != null && Binding.TryGet(owner.CompList, c.Bind, out old) && !Equals(Converter.CastToString(old), Converter.CastToString(value)))
+				if (c.Bind != null && Binding.TryGet(owner.CompList, c.Bind, out old) && WxControl.Shown(old) != Converter.CastToString(value))
 				{
 					owner.IsClean = false;
 					Check(Binding.Set(owner.CompList, c.Bind, value));
