@@ -103,13 +103,13 @@ namespace Welririx.CDR.BusinessLicense
 
         /// <summary>
         /// Every InitView overload stores the application type in session (1 when it is given none).
-        /// Key 1 shows the license type column, since rows are not
+        /// A key of 1 or less shows the license type column, since rows are not
         /// narrowed to one type then.
         /// </summary>
         protected override Result InitialLoad()
         {
             int nApplTypeKey = (int)this.VContext.Session[this.SessionApplTypeKey];
-            if (nApplTypeKey == 1)
+            if (nApplTypeKey <= 1)
             {
                 GridColumn gcLicenseType = (GridColumn)FindControl("gcLicenseType");
                 if (gcLicenseType != null)
@@ -266,7 +266,9 @@ namespace Welririx.CDR.BusinessLicense
 			else if (wheres.Count > 0)
 			{
 				IDOperativeByCommonID idObjOpTop = wheres[0] as IDOperativeByCommonID;
-				idObjOpTop.QualifiedCommonID = "ReviewType.Code";
+				// Only a code criterion is renamed; a description criterion keeps its column.
+				if (idObjOpTop.QualifiedCommonID.EndsWith(".Code"))
+					idObjOpTop.QualifiedCommonID = "ReviewType.Code";
 			}
 
 			if (wheres != null)

@@ -294,6 +294,7 @@ namespace LicenseReview.Tests
 			new object[] { new object[] { true, 101, "ACTIVE", true }, new[] { 201, 202 }, false },
 			new object[] { new object[] { true, 1, "ACTIVE", true, true }, new[] { 201, 202, 203, 205, 206 }, true },
 			new object[] { new object[] { true, 1, false, true }, new int[0], true },
+			new object[] { new object[] { true, 0 }, new[] { 201, 202, 205, 206, 207 }, true },
 		};
 
 		[Theory]
@@ -321,6 +322,20 @@ namespace LicenseReview.Tests
 			p.Post(t, "vsearch_ckEffectiveOnly", effectiveOnly);
 			Assert.True(p.Rule(t, "OnSearch").IsSuccess);
 			Assert.Equal(expected.Cast<object>(), Keys(gs));
+		}
+
+		[Theory]
+		[InlineData("vsearch_ebDescription", "ReviewType.Description", "Zon", 207)]
+		[InlineData("vsearch_ebCode", "ReviewType.Code", "FS-F", 202)]
+		public void TypePickerSearchesByTheCriterionTyped(string box, string bind, string text, int expected)
+		{
+			var p = new Platform();
+			LicenseReviewTypePopupApplet t;
+			GridColumn gc;
+			var gs = OpenTypes(p, out t, out gc, null, null);
+			p.Post(t, box, text, bind);
+			Assert.True(p.Rule(t, "OnSearch").IsSuccess);
+			Assert.Equal(new object[] { expected }, Keys(gs));
 		}
 
 		[Fact]
