@@ -1521,10 +1521,12 @@ namespace Welririx.CDR.BusinessLicense
 
 				// If no tab passed its access check, the placeholder tab is shown and made
 				// current, and reports are disabled. This keeps the pane from having only hidden
-				// tabs to select. If any tab is visible, the placeholder stays hidden.
+				// tabs to select. If any tab is visible, the placeholder stays hidden and reports
+				// are enabled.
 				if (bHasAccess)
 				{
 					r += this.Page.AddCommand(new CmdShowTab("tpReviewApplInfo", "tabPageHidden", false));
+					r += this.Page.AddCommand(new CmdSetInternalButtonDisabled("btReports", false));
 				}
 				else
 				{

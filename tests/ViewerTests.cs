@@ -207,6 +207,24 @@ namespace LicenseReview.Tests
 			Assert.Equal(new[] { "tabPageHidden" }, Tabs.Select(t => t[0]).Except(HiddenTabs(page)));
 		}
 
+		[Fact]
+		public void SteppingBackFromAHiddenSiteShowsTheNextMilestonesFieldsAndTheLicenceButtonAgain()
+		{
+			var p = new Platform();
+			LicenseReviewViewer page;
+			var v = Viewer(p, out page, 706);
+			Render(p, page);
+			Assert.Contains("tabPage3", HiddenTabs(page));
+			Assert.True(p.Rule(v, "InfoPreviousButtonClicked", 705, false).IsSuccess);
+			Render(p, page);
+			Assert.False(Find<Button>(page, "btReports").Enabled);
+			Assert.True(p.Rule(v, "InfoPreviousButtonClicked", 704, false).IsSuccess);
+			Render(p, page);
+			Assert.True(Find<Button>(page, "btReports").Enabled);
+			Assert.DoesNotContain("tabPage3", HiddenTabs(page));
+			Assert.True(new[] { "ebAddress", "ebApplLocation", "ebDBAName" }.All(id => Find<EditBox>(page, id).Visible));
+		}
+
 		// ---- 4. edit and save ----
 
 		[Fact]
