@@ -1821,7 +1821,7 @@ namespace Welririx.CDR.BusinessLicense
 
                 if (gs.ID.IndexOf("gridLicenseDetails") != -1)
                 {
-                    foreach (int detKey in gs.DeletedKeys)
+                    foreach (int detKey in gs.DeletedKeys.ToArray())
                     {
                         ILicenseDetail licDetail =
                             (ILicenseDetail)this.NewComponent("Welririx.CDR.BusinessLicense.LicenseDetail");
@@ -1844,8 +1844,9 @@ namespace Welririx.CDR.BusinessLicense
                                     bHaveDelRight = this.CurrentUser.HaveAccRight(accpath + "/Delete", "CDR/Business License/Status Codes/License Detail/Delete/Status/" + licDetail.LicenseApplication.BusinessLicenseStatus.Code);
                                     if (bHaveDelRight)
                                     {
-                                        // This calls the base method for the whole grid once for
-                                        // each permitted key, not just for that one row.
+                                        // The base method is given this permitted key alone.
+                                        gs.DeletedKeys.Clear();
+                                        gs.DeletedKeys.Add(detKey);
                                         result += base.DeleteGridRows(gs);
                                     }
                                     else

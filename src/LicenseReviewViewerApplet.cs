@@ -561,7 +561,7 @@ namespace Welririx.CDR.BusinessLicense
 			if (gs.ID.IndexOf("gridLicenseDetails") != -1)
 			{
 				ILicenseDetail licDetail;
-				foreach (int applDetKey in gs.DeletedKeys)
+				foreach (int applDetKey in gs.DeletedKeys.ToArray())
 				{
 					licDetail = (ILicenseDetail)this.NewComponent("Welririx.CDR.BusinessLicense.LicenseDetail");
 					licDetail.LicenseDetailKey = applDetKey;
@@ -582,8 +582,10 @@ namespace Welririx.CDR.BusinessLicense
 								sAccessPath = sAccessPath.Remove(nLastSlashPos, sAccessPath.Length - nLastSlashPos);
 								if (CurrentUser.HaveAccRight(sAccessPath + "/Delete", "CDR/Business License/Status Codes/License Detail/Delete/Status/" + licDetail.LicenseApplication.BusinessLicenseStatus.Code))
 								{
-									// The base delete is given the whole grid state each time a
-									// row passes, and res adds up the results across rows.
+									// The base delete is given this row's key alone, and res adds
+									// up the results across rows.
+									gs.DeletedKeys.Clear();
+									gs.DeletedKeys.Add(applDetKey);
 									res = res + base.DeleteGridRows(gs);
 								}
 								else

@@ -283,21 +283,29 @@ namespace LicenseReview.Tests
 			Assert.Equal(2, gs.Rows.Count);
 		}
 
+		/// <summary>Each marked licence detail of BL-1001 (Seating, Outdoor patio) goes only with its own delete right; EMP04, granted here, may delete Seating alone.</summary>
 		[Theory]
-		[InlineData("EMP01", true)]
-		[InlineData("EMP03", false)]
-		public void LicenceDetailRowsAreDeletedOnlyWithTheirOwnDeleteRight(string employee, bool deleted)
+		[InlineData(Moniker, "EMP01", new int[0], "license")]
+		[InlineData(Moniker, "EMP03", new[] { 1301, 1303 }, "license")]
+		[InlineData(Moniker, "EMP04", new[] { 1303 }, "license")]
+		[InlineData("Welririx.CDR.BusinessLicense.LicenseReviewRecordResultApplet", "EMP04", new[] { 1303 }, "application")]
+		public void LicenceDetailRowsAreDeletedOnlyWithTheirOwnDeleteRight(string moniker, string employee, int[] left, string kind)
 		{
 			var p = new Platform(employee);
-			LicenseReviewViewer page;
-			var v = Viewer(p, out page, 702);
-			var gs = Bound(v, "vtpgApplViewer8_gridLicenseDetails", "Review.LicenseApplication.LicenseDetails", "LicenseDetailKey");
-			gs.DeletedKeys.Add(1301);
-			v.CallDeleteGridRows(gs, "Review");
-			Assert.Equal(deleted, p.Row("LicenseDetail", 1301) == null);
-			Assert.Equal(deleted ? new string[0] : new[] { "User does not have access to delete Seating license details." },
+			var grants = Store.Current.Table("AccessGrant").Rows;
+			grants.Add(new Dictionary<string, object> { ["GrantKey"] = 2031, ["EmployeeID"] = "EMP04", ["Path"] = "CDR/Business License/Application Types/Food Service/Review" });
+			grants.Add(new Dictionary<string, object> { ["GrantKey"] = 2032, ["EmployeeID"] = "EMP04", ["Path"] = "CDR/Business License/Application Types/Food Service/License Details/Seating" });
+			grants.Add(new Dictionary<string, object> { ["GrantKey"] = 2033, ["EmployeeID"] = "EMP04", ["Path"] = "CDR/Business License/Status Codes" });
+			Store.Current.Table("LicenseDetail").Rows.Add(new Dictionary<string, object> { ["LicenseDetailKey"] = 1303, ["LicenseApplication"] = 401, ["LicenseDetailType"] = 1202 });
+			VisualApplet a;
+			Assert.True(p.Host.Start(moniker, null, null, new object[] { 702 }, out a).IsSuccess);
+			var gs = Bound(a, "vtpgApplViewer8_gridLicenseDetails", "Review.LicenseApplication.LicenseDetails", "LicenseDetailKey");
+			gs.DeletedKeys.AddRange(new[] { 1301, 1303 });
+			a.CallDeleteGridRows(gs, "Review");
+			Assert.Equal(left, Store.Current.Table("LicenseDetail").Rows.Where(r => Store.Same(r["LicenseApplication"], 401)).Select(r => (int)r["LicenseDetailKey"]));
+			Assert.Equal(left.Select(k => "User does not have access to delete " + (k == 1301 ? "Seating " : "Outdoor patio ") + kind + " details."),
 				p.Host.Commands.OfType<CmdSetValidationMsg>().Select(m => m.Message));
-			Assert.Equal(deleted ? new object[0] : new object[] { 1301 }, Keys(gs));
+			Assert.Equal(left.Cast<object>(), Keys(gs));
 		}
 
 		// ---- 6. review details ----
