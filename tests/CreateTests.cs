@@ -20,7 +20,7 @@ namespace LicenseReview.Tests
 			Assert.True(p.Host.Start(typeof(CreateLicenseReviewApplet).FullName, parent, callback, args, out a).IsSuccess);
 			var page = new Page();
 			page.Controls.Add(new EditBox { ID = "ebLicenseNumber" });
-			page.Controls.Add(new EditBox { ID = "ebReviewActualTime" });
+			page.Controls.Add(new EditBox { ID = "ebReviewActualTime", DataType = "number" });
 			page.Show(a);
 			p.Show();
 			return (CreateLicenseReviewApplet)a;
@@ -123,6 +123,17 @@ namespace LicenseReview.Tests
 			Assert.Equal(402, p.Row("Review", 708)["LicenseApplication"]);
 			var act = p.Row("EndorsementActivity", 1652);
 			Assert.Equal(new object[] { 1601, 708 }, new[] { act["Endorsement"], act["Review"] });
+		}
+
+		[Fact]
+		public void TextAsActualTimeSavesNothing()
+		{
+			var p = new Platform();
+			var a = Open(p, null, null, "BL-1001");
+			Fill(p, a, "BL-1001", "FS-HLTH", "", "abc");
+			Assert.True(p.Rule(a, "SaveLicenseReview").IsSuccess);
+			Assert.Equal("Not a number.", Validation(p, "ebReviewActualTime"));
+			Assert.Equal(7, Reviews);
 		}
 
 		[Fact]

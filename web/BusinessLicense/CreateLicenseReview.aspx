@@ -10,7 +10,7 @@
 <wx:EditBox ID="ebAssignedTo" runat="server" Text="Assigned to" Bind="Review.AssignedTo.EmployeeID"/>
 <wx:EditBox ID="ebReviewResult" runat="server" Text="Result" Bind="Review.ReviewResult.Code" Rule="OnResultCodePopup"/>
 <wx:EditBox ID="ebResultBy" runat="server" Text="Result by" Bind="Review.ResultBy.EmployeeID"/>
-<wx:EditBox ID="ebReviewActualTime" runat="server" Text="Actual time (h)" Bind="Review.ActualTime"/>
+<wx:EditBox ID="ebReviewActualTime" runat="server" Text="Actual time (h)" Bind="Review.ActualTime" DataType="number"/>
 <wx:HTMLComments ID="ebComments" runat="server" Text="Comments" Bind="Review.Comments"/>
 </wx:GroupBox>
 <wx:NavigationBar ID="nbCreate" runat="server">

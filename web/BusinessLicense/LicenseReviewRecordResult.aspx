@@ -6,11 +6,11 @@
 <wx:Button ID="btLicense" runat="server" Text="Licence" Rule="OnLicenseViewer"/>
 </wx:NavigationBar>
 <wx:GroupBox ID="GroupBox1" runat="server" Text="Review">
-<wx:EditBox ID="ebReviewNo" runat="server" Text="Review #" Bind="Review.ReviewKey" Enabled="false"/>
+<wx:EditBox ID="ebReviewNo" runat="server" Text="Review #" Bind="Review.ReviewKey" DataType="number" Enabled="false"/>
 <wx:EditBox ID="ebLicenseNumber" runat="server" Text="Licence #" Bind="Review.LicenseApplication.LicenseNumber" Enabled="false"/>
 <wx:EditBox ID="ebReviewType" runat="server" Text="Type" Bind="Review.ReviewType.Code" Enabled="false"/>
 <wx:EditBox ID="ebInspectionType" runat="server" Text="Description" Bind="Review.ReviewType.Description" Enabled="false"/>
-<wx:EditBox ID="ebReviewTypeNo" runat="server" Text="#" Bind="Review.ReviewTypeNumber" Enabled="false"/>
+<wx:EditBox ID="ebReviewTypeNo" runat="server" Text="#" Bind="Review.ReviewTypeNumber" DataType="number" Enabled="false"/>
 <wx:EditBox ID="ebInspectionNo" runat="server" Text="Due" Bind="Review.DueDate" Enabled="false"/>
 </wx:GroupBox>
 <wx:TabPane ID="tpResultInfo" runat="server">

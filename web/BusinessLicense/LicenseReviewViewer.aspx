@@ -11,9 +11,9 @@
 <wx:MenuCommand ID="mcPlanRecordResults" runat="server" Text="Record Results" Rule="OnPlanRecordResults"/>
 </wx:ActionButton>
 <wx:GroupBox ID="GroupBox1" runat="server" Text="Review">
-<wx:EditBox ID="ebReviewNo" runat="server" Text="Review #" Bind="Review.ReviewKey" Enabled="false"/>
+<wx:EditBox ID="ebReviewNo" runat="server" Text="Review #" Bind="Review.ReviewKey" DataType="number" Enabled="false"/>
 <wx:EditBox ID="ebReviewType" runat="server" Text="Type" Bind="Review.ReviewType.Code" Enabled="false"/>
-<wx:EditBox ID="ebReviewTypeNo" runat="server" Text="#" Bind="Review.ReviewTypeNumber" Enabled="false"/>
+<wx:EditBox ID="ebReviewTypeNo" runat="server" Text="#" Bind="Review.ReviewTypeNumber" DataType="number" Enabled="false"/>
 </wx:GroupBox>
 <wx:TabPane ID="tpReviewApplInfo" runat="server">
 <wx:TabPage ID="tabPage1" runat="server" Text="License Review" Moniker="Welririx.CDR.BusinessLicense.LicenseReviewViewerApplet" Method="Rule_swpReview"/>

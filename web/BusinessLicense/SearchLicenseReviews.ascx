@@ -5,7 +5,7 @@
 <wx:EditBox ID="ebAssignedTo" runat="server" Text="Assigned to" Bind="Review.AssignedTo.EmployeeID"/>
 <wx:CheckBox ID="cbUnassignedOnly" runat="server" Text="Unassigned only"/>
 <wx:CheckBox ID="cbNoResultRecorded" runat="server" Text="No result recorded"/>
-<cdr:AssetControl ID="assetControl" runat="server">Asset: <wx:EditBox ID="ebAsset" runat="server" Text="Asset #" Bind="Review.LicenseApplication.Asset.AssetKey"/></cdr:AssetControl>
+<cdr:AssetControl ID="assetControl" runat="server">Asset: <wx:EditBox ID="ebAsset" runat="server" Text="Asset #" Bind="Review.LicenseApplication.Asset.AssetKey" DataType="number"/></cdr:AssetControl>
 </wx:GroupBox>
 <wx:Grid ID="gTradeReviews" runat="server" KeyColumn="Review.ReviewKey">
 <wx:GridColumn ID="gcReviewKey" runat="server" Text="Review #" Bind="Review.ReviewKey" Zoom="Welririx.CDR.BusinessLicense.LicenseReviewViewerApplet"/>
