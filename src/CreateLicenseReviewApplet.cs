@@ -370,6 +370,12 @@ namespace Welririx.CDR.BusinessLicense
                             }
                             else if (eResult.IsSuccess)
                             {
+                                // As for a licence, the re-review is recorded once the review
+                                // itself was added.
+                                if (reReviewFlag.CompareTo("true") == 0)
+                                {
+                                    eResult += ScheduleReReview(objTradeReview);
+                                }
                                 CloseView(true);
                             }
                         }

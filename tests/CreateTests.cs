@@ -126,6 +126,23 @@ namespace LicenseReview.Tests
 		}
 
 		[Fact]
+		public void AnEndorsementsReReviewIsScheduledWithItsReview()
+		{
+			var p = new Platform();
+			var e = new Endorsement { PrimaryKey = 1601 };
+			e.LoadByKey();
+			var a = Open(p, null, null, e);
+			Fill(p, a, "BL-1002", "FS-HLTH", "REREV");
+			Assert.True(p.Rule(a, "SaveLicenseReview").IsSuccess);
+			p.Post(a, "ebIssuedDate", "2026-12-20", "ReReview.IssuedDateTime");
+			p.Post(a, "ebAssign", "EMP03", "ReReview.AssignedTo.EmployeeID");
+			Assert.True(p.Rule(a, "OnReReviewOkay").IsSuccess);
+			Assert.Equal(new object[] { 402, "REREV" }, new[] { p.Row("Review", 708)["LicenseApplication"], p.Row("Review", 708)["ReviewResult"] });
+			Assert.Equal(708, p.Row("EndorsementActivity", 1652)["Review"]);
+			Assert.Equal(new object[] { 402, "EMP03" }, new[] { p.Row("Review", 709)["LicenseApplication"], p.Row("Review", 709)["AssignedTo"] });
+		}
+
+		[Fact]
 		public void TextAsActualTimeSavesNothing()
 		{
 			var p = new Platform();
