@@ -235,7 +235,7 @@ namespace Welririx.CDR.BusinessLicense
 			{
 				object o = GetControlValue("ebReviewer");
 				string sEmployeeID = null;
-				if (o != null)
+				if (o != null && o.ToString().Trim().Length > 0)
 					sEmployeeID = o.ToString();
                 
                 rtn = LoadNotResolvedReview(sEmployeeID);

@@ -26,21 +26,45 @@ namespace Welririx.UI.Web.Host
 		}
 	}
 
-	public class StartPage : Controls.Page
+	/// <summary>
+	/// A page that shows an applet's to-do grid (gToDo) and its actions (btToDoActions), set up through
+	/// its IToDoList as the host does: the grid once, the action commands on every request.
+	/// </summary>
+	public class ToDoListPage : Controls.Page
+	{
+		protected const string ToDoGrid = "gToDo";
+
+		protected override void AfterContents()
+		{
+			var list = (IToDoList)Applet;
+			var actions = (ActionButton)FindDecorated("btToDoActions", null);
+			var commands = new MenuCommandCollection();
+			Check(list.PopulateToDoListActionCommands(commands));
+			foreach (var c in commands) { c.ID = "mc" + actions.Controls.Count; c.Argument = ToDoGrid; actions.Controls.Add(c); }
+			if (!(Applet.VContext.ControlValues[ToDoGrid] is GridState gs) || gs.Columns.Count == 0)
+			{
+				Applet.VContext.ControlValues.Remove(ToDoGrid);
+				Check(list.SetToDoListGridId(ToDoGrid));
+				Check(list.InitializeToDoListGrid((Grid)FindDecorated(ToDoGrid, null), AccessUser.Current, new StringDictionary()));
+			}
+		}
+	}
+
+	public class StartPage : ToDoListPage
 	{
 		const string ToDoMoniker = "Welririx.CDR.BusinessLicense.LicenseReviewCheckToDoListApplet";
-		const string ToDoGrid = "gToDo";
+		const string CreateMoniker = "Welririx.CDR.BusinessLicense.CreateLicenseReviewApplet";
+		/// <summary>Moniker, caption, what the field holds (an entry asking for a key opens nothing without one), and the component loaded by that key, if any.</summary>
 		static readonly string[][] Entries =
 		{
 			new[] { "Welririx.CDR.BusinessLicense.SearchLicenseReviewsApplet", "Search reviews", "" },
-			new[] { "Welririx.CDR.BusinessLicense.CreateLicenseReviewApplet", "Create a review", "licence number (optional)" },
+			new[] { CreateMoniker, "Create a review", "licence number (optional)" },
+			new[] { CreateMoniker, "Create a review for an endorsement", "endorsement key", "Welririx.CDR.BusinessLicense.Endorsement" },
 			new[] { "Welririx.CDR.BusinessLicense.LicenseReviewRecordResultSearchApplet", "Record results: search", "licence number (optional)" },
 			new[] { "Welririx.CDR.BusinessLicense.LicenseReviewViewerApplet", "View a review", "review key" },
 			new[] { "Welririx.CDR.BusinessLicense.LicenseReviewRecordResultApplet", "Record the result of a review", "review key" },
 			new[] { "Welririx.CDR.BusinessLicense.LicenseReviewDetailLogApplet", "Log of a review detail", "review detail key" },
 		};
-		readonly Grid toDo = new Grid { ID = ToDoGrid, MultiSelect = false };
-		readonly ActionButton actions = new ActionButton { ID = "btToDoActions", Text = "Actions" };
 
 		protected override void OnInit(EventArgs e)
 		{
@@ -50,10 +74,10 @@ namespace Welririx.UI.Web.Host
 			for (int i = 0; i < Entries.Length; i++)
 				html.AppendFormat("<p>{0} <input type=\"text\" name=\"arg{1}\" placeholder=\"{2}\"> <button type=\"submit\" name=\"__start\" value=\"{1}\">Open</button></p>",
 					HttpUtility.HtmlEncode(Entries[i][1]), i, HttpUtility.HtmlEncode(Entries[i][2]));
-			html.AppendFormat("<h3>To-do list of {0}</h3>", HttpUtility.HtmlEncode(AccessUser.Current?.Employee.EmployeeID));
+			html.AppendFormat("<h3>To-do list of {0}</h3><p><button type=\"submit\" name=\"__todo\" value=\"1\">Open the to-do list page</button></p>", HttpUtility.HtmlEncode(AccessUser.Current?.Employee.EmployeeID));
 			Form.Controls.Add(new LiteralControl(html.ToString()));
-			Form.Controls.Add(toDo);
-			Form.Controls.Add(actions);
+			Form.Controls.Add(new Grid { ID = ToDoGrid, MultiSelect = false });
+			Form.Controls.Add(new ActionButton { ID = "btToDoActions", Text = "Actions" });
 		}
 
 		protected override bool Join()
@@ -74,30 +98,47 @@ namespace Welririx.UI.Web.Host
 
 		protected override bool Navigated => Host.Top != null;
 
+		/// <summary>Sets up the to-do grid, and shows the signed-in user's list again each time the start page opens.</summary>
 		protected override void AfterContents()
 		{
-			var list = (IToDoList)Applet;
-			var user = AccessUser.Current;
-			var commands = new MenuCommandCollection();
-			Check(list.PopulateToDoListActionCommands(commands));
-			foreach (var c in commands) { c.ID = "mc" + actions.Controls.Count; c.Argument = ToDoGrid; actions.Controls.Add(c); }
-			if (!(Applet.VContext.ControlValues[ToDoGrid] is GridState gs) || gs.Columns.Count == 0)
-			{
-				Applet.VContext.ControlValues.Remove(ToDoGrid);
-				Check(list.SetToDoListGridId(ToDoGrid));
-				Check(list.InitializeToDoListGrid(toDo, user, new StringDictionary()));
-			}
-			else if (!IsPostBack) Check(list.UpdateToDoListGrid(ToDoGrid, gs, user, new StringDictionary()));
+			var gs = Applet.VContext.ControlValues[ToDoGrid] as GridState;
+			base.AfterContents();
+			if (gs != null && gs.Columns.Count > 0 && !IsPostBack) Check(((IToDoList)Applet).UpdateToDoListGrid(ToDoGrid, gs, AccessUser.Current, new StringDictionary()));
 		}
 
 		protected override void Dispatch()
 		{
 			string start = Request.Form["__start"];
+			if (Request.Form["__todo"] != null)
+			{
+				// The host opens an applet's main page: the first page its page collection names.
+				BusObjPageCollection pages;
+				Check(Applet.GetMainBusObjPageCollection(out pages));
+				Check(Applet.SetViewPage(Applet.PagePath + "/" + pages[0].PageName));
+				return;
+			}
 			if (start == null) { base.Dispatch(); return; }
 			var entry = Entries[int.Parse(start)];
 			string arg = (Request.Form["arg" + start] ?? "").Trim();
+			if (arg.Length == 0 && entry[2].EndsWith("key"))
+			{
+				AddCommand(new CmdShowMessageBox("Enter the " + entry[2] + " to open \"" + entry[1] + "\".", CmdShowMessageBox.MessageBoxType.Exclamation));
+				return;
+			}
 			int key;
 			object[] args = arg.Length == 0 ? new object[0] : int.TryParse(arg, out key) ? new object[] { key } : new object[] { arg };
+			if (entry.Length > 3)
+			{
+				var component = (Welririx.Core.Business.IComponent)ServerApplication.NewComponent(entry[3], null, AccessUser.Current);
+				component.PrimaryKey = args[0];
+				Result loaded = component.LoadByKey();
+				if (!loaded.IsSuccess || loaded.IsNoDataFound)
+				{
+					AddCommand(new CmdShowMessageBox("No " + entry[2].Replace(" key", "") + " " + arg + ".", CmdShowMessageBox.MessageBoxType.Exclamation));
+					return;
+				}
+				args = new object[] { component };
+			}
 			VisualApplet applet;
 			Check(Host.Start(entry[0], null, null, args, out applet));
 		}

@@ -577,6 +577,30 @@ namespace LicenseReview.Tests
 		}
 
 		[Fact]
+		public void OnItsPageTheToDoListReloadsTheReviewerTypedOrElseTheUser()
+		{
+			var p = new Platform();
+			VisualApplet a;
+			p.Host.Create(typeof(LicenseReviewCheckToDoListApplet).FullName, null, null, out a);
+			var list = (LicenseReviewCheckToDoListApplet)a;
+			var page = new Page();
+			var grid = new Grid { ID = "gToDo" };
+			page.Controls.Add(grid);
+			page.Controls.Add(new EditBox { ID = "ebReviewer" });
+			page.Show(list);
+			list.SetToDoListGridId("gToDo");
+			list.InitializeToDoListGrid(grid, AccessUser.Current, new StringDictionary());
+			a.VContext.ControlValues["gToDo"] = grid.State;
+			p.Row("Review", 704)["AssignedTo"] = "EMP02";
+			p.Post(list, "ebReviewer", "EMP02");
+			Assert.True(p.Rule(list, "ReloadReview").IsSuccess);
+			Assert.Equal(new object[] { 704 }, Keys(grid.State));
+			p.Post(list, "ebReviewer", "");
+			Assert.True(p.Rule(list, "ReloadReview").IsSuccess);
+			Assert.Equal(new object[] { 701 }, Keys(grid.State));
+		}
+
+		[Fact]
 		public void TheReviewerPickerOfAnotherPartFillsTheReviewerBox()
 		{
 			var p = new Platform();
