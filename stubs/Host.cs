@@ -108,7 +108,6 @@ namespace Welririx.UI.Web.Host
 
 		protected override void Dispatch()
 		{
-			string start = Request.Form["__start"];
 			if (Request.Form["__todo"] != null)
 			{
 				// The host opens an applet's main page: the first page its page collection names.
@@ -117,6 +116,7 @@ namespace Welririx.UI.Web.Host
 				Check(Applet.SetViewPage(Applet.PagePath + "/" + pages[0].PageName));
 				return;
 			}
+			string start = Request.Form["__start"];
 			if (start == null) { base.Dispatch(); return; }
 			var entry = Entries[int.Parse(start)];
 			string arg = (Request.Form["arg" + start] ?? "").Trim();

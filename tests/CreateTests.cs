@@ -37,6 +37,13 @@ namespace LicenseReview.Tests
 			p.Post(a, "ebReviewActualTime", time, "Review.ActualTime");
 		}
 
+		static Endorsement Endorsement1601()
+		{
+			var e = new Endorsement { PrimaryKey = 1601 };
+			Assert.True(e.LoadByKey().IsSuccess);
+			return e;
+		}
+
 		static int Reviews => Store.Current.Table("Review").Rows.Count;
 
 		static string Validation(Platform p, string control) =>
@@ -115,8 +122,7 @@ namespace LicenseReview.Tests
 		public void CreatesAReviewForAnEndorsement()
 		{
 			var p = new Platform();
-			var e = new Endorsement { PrimaryKey = 1601 };
-			e.LoadByKey();
+			var e = Endorsement1601();
 			var a = Open(p, null, null, e);
 			Fill(p, a, "BL-1002", "FS-ENDR");
 			Assert.True(p.Rule(a, "SaveLicenseReview").IsSuccess);
@@ -129,8 +135,7 @@ namespace LicenseReview.Tests
 		public void AnEndorsementsReReviewIsScheduledWithItsReview()
 		{
 			var p = new Platform();
-			var e = new Endorsement { PrimaryKey = 1601 };
-			e.LoadByKey();
+			var e = Endorsement1601();
 			var a = Open(p, null, null, e);
 			Fill(p, a, "BL-1002", "FS-HLTH", "REREV");
 			Assert.True(p.Rule(a, "SaveLicenseReview").IsSuccess);
@@ -221,8 +226,7 @@ namespace LicenseReview.Tests
 		public void RefusedSavesShowWhyAndSaveNothing(string employee, string licence, string type, string result, string time, string control, string message)
 		{
 			var p = new Platform(employee);
-			var e = new Endorsement { PrimaryKey = 1601 };
-			e.LoadByKey();
+			var e = Endorsement1601();
 			var a = Open(p, null, null, licence ?? (object)e);
 			Fill(p, a, licence ?? "BL-1002", type, result, time);
 			p.Rule(a, "SaveLicenseReview");

@@ -533,12 +533,14 @@ namespace LicenseReview.Tests
 
 		// ---- the to-do list ----
 
-		static GridState ToDo(Platform p, out LicenseReviewCheckToDoListApplet list)
+		/// <summary>The to-do list with its grid set up as the host does; on the page given, when one is.</summary>
+		static GridState ToDo(Platform p, out LicenseReviewCheckToDoListApplet list, Page page = null)
 		{
 			VisualApplet a;
 			p.Host.Create(typeof(LicenseReviewCheckToDoListApplet).FullName, null, null, out a);
 			list = (LicenseReviewCheckToDoListApplet)a;
 			var grid = new Grid { ID = "gToDo", MultiSelect = false };
+			if (page != null) { page.Controls.Add(grid); page.Show(list); }
 			list.SetToDoListGridId("gToDo");
 			list.InitializeToDoListGrid(grid, AccessUser.Current, new StringDictionary());
 			return (GridState)(a.VContext.ControlValues["gToDo"] = grid.State);
@@ -580,24 +582,16 @@ namespace LicenseReview.Tests
 		public void OnItsPageTheToDoListReloadsTheReviewerTypedOrElseTheUser()
 		{
 			var p = new Platform();
-			VisualApplet a;
-			p.Host.Create(typeof(LicenseReviewCheckToDoListApplet).FullName, null, null, out a);
-			var list = (LicenseReviewCheckToDoListApplet)a;
 			var page = new Page();
-			var grid = new Grid { ID = "gToDo" };
-			page.Controls.Add(grid);
 			page.Controls.Add(new EditBox { ID = "ebReviewer" });
-			page.Show(list);
-			list.SetToDoListGridId("gToDo");
-			list.InitializeToDoListGrid(grid, AccessUser.Current, new StringDictionary());
-			a.VContext.ControlValues["gToDo"] = grid.State;
+			var gs = ToDo(p, out var list, page);
 			p.Row("Review", 704)["AssignedTo"] = "EMP02";
 			p.Post(list, "ebReviewer", "EMP02");
 			Assert.True(p.Rule(list, "ReloadReview").IsSuccess);
-			Assert.Equal(new object[] { 704 }, Keys(grid.State));
+			Assert.Equal(new object[] { 704 }, Keys(gs));
 			p.Post(list, "ebReviewer", "");
 			Assert.True(p.Rule(list, "ReloadReview").IsSuccess);
-			Assert.Equal(new object[] { 701 }, Keys(grid.State));
+			Assert.Equal(new object[] { 701 }, Keys(gs));
 		}
 
 		[Fact]
