@@ -1017,20 +1017,20 @@ namespace Welririx.CDR.BusinessLicense
 
 
             /// <summary>
-            /// Opens the detail-type picker for the review's type. DetailPopupClosed adds the
-            /// chosen type. This throws if the review component is missing, because of the cast and
-            /// member access before the null test.
+            /// Opens the licence application's detail picker for the application's licence type.
+            /// DetailPopupClosed adds the chosen type. This throws if the review component is
+            /// missing, because of the cast and member access before the null test.
             /// </summary>
             public Result OnAddDetail()
             {
                 Result result = Result.Success;
 
-                IReviewType revType = ((IReview)this.CompList.GetByID(m_Review)).ReviewType;
-                if (revType != null)
+                ILicenseApplication licApp = ((IReview)this.CompList.GetByID(m_Review)).LicenseApplication;
+                if (licApp != null)
                 {
                     this.VContext.Session[this.SessionPopupSource] = this.VContext.SourceID;
-                    result = this.CallChildApplet("Welririx.CDR.BusinessLicense.LicenseReviewDetailsPopupApplet",
-                                        new EventDelegate(this.DetailPopupClosed), revType.ReviewTypeKey);
+                    result = this.CallChildApplet("Welririx.CDR.BusinessLicense.LicenseApplicationDetailsPopupApplet",
+                                        new EventDelegate(this.DetailPopupClosed), licApp.LicenseType.LicenseTypeKey, true);
                 }
 
                 return result;

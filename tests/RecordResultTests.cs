@@ -269,8 +269,10 @@ namespace LicenseReview.Tests
 			p.Grid(a, "vtpgApplViewer8_gridLicenseDetails", new[] { "LicenseDetailKey" });
 			var review = p.Grid(a, "vtabReviewDetails_gridReviewDetails", new[] { "ReviewDetailKey" });
 			Rule(p, a, "OnAddDetail");
-			Assert.IsType<LicenseReviewDetailsPopupApplet>(p.Top);
-			Rule(p, a, "DetailPopupClosed", "", "", "1202");
+			var ext = (ExternalApplet)p.Top;
+			Assert.Equal("Welririx.CDR.BusinessLicense.LicenseApplicationDetailsPopupApplet", ext.ExternalMoniker);
+			Assert.Equal(new object[] { 101, true }, ext.Arguments);
+			Assert.True(ext.Return("Welririx.CDR.BusinessLicense", "Detail", 1202).IsSuccess);
 			Rule(p, a, "DetailPopupClosed", "", "", "1201");
 			Rule(p, a, "OnReviewDetailPopupClosed", "", "", "902");
 			Rule(p, a, "OnReviewDetailPopupClosed", "", "", "901");
