@@ -414,7 +414,6 @@ namespace Welririx.UI.Web
 		}
 
 		// ---- messages ----
-		internal void Queue(Command c) => Page.AddCommand(c);
 		public Result OpenMessageBox(string message) => OpenMessageBox(message, CmdShowMessageBox.MessageBoxType.Information);
 		public Result OpenMessageBox(string message, CmdShowMessageBox.MessageBoxType type) => Page.AddCommand(new CmdShowMessageBox(message, type));
 		public Result OpenErrorBox(Exception e) => OpenMessageBox(e.Message, CmdShowMessageBox.MessageBoxType.Error);
@@ -488,14 +487,12 @@ namespace Welririx.UI.Web
 				string text = Converter.CastToString(VContext.ControlValues[key]).Trim();
 				string message = null;
 				if (box.Required && text.Length == 0) message = "A value is required.";
-				else if (text.Length > 0 && box.DataType == "date" && Store_ParseDate(text) == null) message = "Not a date.";
+				else if (text.Length > 0 && box.DataType == "date" && !DateTime.TryParse(text, out _)) message = "Not a date.";
 				else if (text.Length > 0 && box.DataType == "number" && !double.TryParse(text, out _)) message = "Not a number.";
 				if (message != null) { ok = false; SetValidationMessage(key, message); }
 			}
 			return ok;
 		}
-
-		static DateTime? Store_ParseDate(string text) { DateTime d; return DateTime.TryParse(text, out d) ? d : (DateTime?)null; }
 
 		// ---- grids, tabs and swapped views ----
 		/// <summary>Refreshes every grid state of the applet from its source.</summary>

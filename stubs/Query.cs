@@ -96,16 +96,8 @@ namespace Welririx.Core.Data
 		public Concatinator Inner { get; }
 		public override IEnumerable<string> Paths => Operatives.SelectMany(o => o.Paths);
 
-		public override bool Matches(Store store, TableDef root, Dictionary<string, object> row)
-		{
-			bool? result = null;
-			foreach (var op in Operatives)
-			{
-				bool v = op.Matches(store, root, row);
-				result = result == null ? v : Inner == Concatinator.Or ? result.Value || v : result.Value && v;
-			}
-			return result ?? true;
-		}
+		public override bool Matches(Store store, TableDef root, Dictionary<string, object> row) =>
+			Operatives.Count == 0 || (Inner == Concatinator.Or ? Operatives.Any(o => o.Matches(store, root, row)) : Operatives.All(o => o.Matches(store, root, row)));
 	}
 
 	public class DBOperativeCollection : List<DBOperative>

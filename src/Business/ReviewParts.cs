@@ -203,7 +203,6 @@ namespace Welririx.CDR.BusinessLicense
 	{
 		public ReviewDetailLog() : base("ReviewDetailLog") { }
 
-		public int ReviewDetailLogKey => Int("ReviewDetailLogKey");
 		public DateTime LogDateTime => Date("LogDateTime");
 		public string Description => Text("Description");
 	}
