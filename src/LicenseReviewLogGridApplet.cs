@@ -475,15 +475,15 @@ namespace Welririx.CDR.BusinessLicense
 		private string GetGridID(string sGridID)
 		{
 			string retVal		= "";
-			// Returns the first stored ID ending with the given name. If none match, the last
-			// entry is returned, and "" when the list is empty. A null list throws.
+			// Returns the first stored ID ending with the given name, or null when none does.
+			// A null list throws.
 			foreach (object gridID in m_GridNamesList)
 			{
 				retVal			= (string)gridID;
 				if (retVal.EndsWith(sGridID))
 					break;
 			}
-			return retVal;
+			return retVal.EndsWith(sGridID) ? retVal : null;
 		}
 		#endregion
 

@@ -400,9 +400,9 @@ namespace Welririx.CDR.BusinessLicense
                         }
                     }
 
-                    // This assignment drops any failures from the tab loads above. Only the base
-                    // load result and the access result are returned.
-                    result = base.InitialLoad();
+                    // A failed tab load above is kept with the base load result and the access
+                    // result.
+                    result = result + base.InitialLoad();
 
                     result = result + SetAccessFromReviewType(false);
                 }
@@ -592,11 +592,12 @@ namespace Welririx.CDR.BusinessLicense
                     if (reviewObj != null)
                     {
                         reviewObj.ReviewKey = (int)val;
-                        // The LoadByKey result is not checked. A failed load leaves the old
-                        // fields, and access is then worked out from them.
-                        reviewObj.LoadByKey();
+                        // A failed load is returned, and no access is worked out from the old
+                        // fields.
+                        result = reviewObj.LoadByKey();
                     }
-                    result = result + this.SetAccessFromReviewType(true);
+                    if (result.IsSuccess)
+                        result = result + this.SetAccessFromReviewType(true);
                 }
 
                 result += base.InfoPreviousButtonClicked(val, windowClosed);
@@ -633,9 +634,10 @@ namespace Welririx.CDR.BusinessLicense
                     if (reviewObj != null)
                     {
                         reviewObj.ReviewKey = (int)val;
-                        reviewObj.LoadByKey();
+                        result = reviewObj.LoadByKey();
                     }
-                    result = result + this.SetAccessFromReviewType(true);
+                    if (result.IsSuccess)
+                        result = result + this.SetAccessFromReviewType(true);
                 }
 
                 result += base.InfoNextButtonClicked(val, windowClosed);
@@ -1674,8 +1676,7 @@ namespace Welririx.CDR.BusinessLicense
             /// Recomputes the tab visibility and the save-button state only when the license type
             /// or review type changes, which avoids repeating the access checks on every postback.
             /// Editing needs both the type path and the status path to grant access. Moving with
-            /// next or previous to a review of the same type re-enables the save buttons without
-            /// checking access again.
+            /// next or previous to a review of the same type sets the save buttons by that right too.
             /// </summary>
             private Result SetAccessFromReviewType(bool cameFromNextPrevious)
             {
@@ -1686,6 +1687,11 @@ namespace Welririx.CDR.BusinessLicense
                 {
                     string tradeType = review.LicenseApplication.LicenseType.LicenseType;
                     string revType = review.ReviewType.Code;
+                    bool bCanEdit = this.CurrentUser.HaveAccRight(
+                        "CDR" + "/" + "Business License" + "/" + "Application Types" + "/" + tradeType + "/" +
+                                            "Review" + "/" + revType + "/" + "Record Review Results" + "/" + "Record Review Results",
+                        "CDR" + "/" + "Business License" + "/" + "Status Codes" + "/" + "Review" + "/" + "Record Review Results" + "/" + "View" + "/" + "Status" + "/" +
+                            review.LicenseApplication.BusinessLicenseStatus.Code);
 
                     if (this.CurrentReviewType == null ||
                         this.CurrentReviewType != tradeType + "/" + revType)
@@ -1694,11 +1700,6 @@ namespace Welririx.CDR.BusinessLicense
                         // The new type is stored before the checks run, so a later call with the
                         // same type skips them.
                         result = result + SetAccessOnTabPanes(tradeType, revType);
-                        bool bCanEdit = this.CurrentUser.HaveAccRight(
-                            "CDR" + "/" + "Business License" + "/" + "Application Types" + "/" + tradeType + "/" +
-                                                "Review" + "/" + revType + "/" + "Record Review Results" + "/" + "Record Review Results",
-                            "CDR" + "/" + "Business License" + "/" + "Status Codes" + "/" + "Review" + "/" + "Record Review Results" + "/" + "View" + "/" + "Status" + "/" +
-                                review.LicenseApplication.BusinessLicenseStatus.Code);
                         if (bCanEdit)
                         {
                             DisableSaveButton(false);
@@ -1710,7 +1711,7 @@ namespace Welririx.CDR.BusinessLicense
                     }
                     else if (cameFromNextPrevious)
                     {
-                        DisableSaveButton(false);
+                        DisableSaveButton(!bCanEdit);
                     }
                 }
 

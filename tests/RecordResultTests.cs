@@ -281,19 +281,24 @@ namespace LicenseReview.Tests
 			Assert.True(review.BoundDataUpdated);
 		}
 
-		[Fact]
-		public void NextAndPreviousShowTheNeighbourReviewsOfTheCallersGrid()
+		[Theory]
+		[InlineData("EMP01", false)]
+		[InlineData("EMP03", true)]
+		public void NextAndPreviousShowTheNeighbourReviewsOfTheCallersGrid(string employee, bool saveDisabled)
 		{
-			var p = new Platform();
+			var p = new Platform(employee);
 			var s = p.Start<LicenseReviewRecordResultSearchApplet>("BL-1001");
 			var gs = Platform.SearchGrid(s);
 			p.Rule(s, "PerformSearch");
 			gs.Select(new object[] { 701 });
 			Rule(p, s, "OnRecordResult");
 			var a = (LicenseReviewRecordResultApplet)p.Top;
+			p.Host.Commands.Clear();
 			Rule(p, a, "InfoNextButtonClicked", a.NeighbourKey(1), false);
 			Assert.Equal(707, ((IReview)a.CompList.GetByID("Review")).ReviewKey);
 			Assert.Equal("Follow-up of the kitchen fixes.", ((IReview)a.CompList.GetByID("Review")).Comments);
+			// The save buttons follow the user's right to record results on this review too.
+			Assert.Equal(new[] { saveDisabled, saveDisabled }, p.Host.Commands.OfType<CmdSetInternalButtonDisabled>().Select(b => b.Disabled));
 			Assert.Null(a.NeighbourKey(1));
 			Rule(p, a, "InfoPreviousButtonClicked", a.NeighbourKey(-1), false);
 			Assert.Equal(701, ((IReview)a.CompList.GetByID("Review")).ReviewKey);
