@@ -129,9 +129,7 @@ namespace Welririx.CDR.BusinessLicense
 
             protected override Result RetrieveStateSettings()
             {
-                Result result = base.RetrieveStateSettings();
-
-                return result;
+                return base.RetrieveStateSettings();
             }
             protected override void SaveStateSettings(bool final)
             {
@@ -193,7 +191,7 @@ namespace Welririx.CDR.BusinessLicense
                     IReview reviewObj = (IReview)ServerApplication.NewComponent("Welririx.CDR.BusinessLicense.Review", null, this.CurrentUser);
                     if (reviewObj != null)
                     {
-                        this.CompList.Add((IComponent)reviewObj, m_Review);
+                        this.CompList.Add(reviewObj, m_Review);
                     }
 
                     //
@@ -202,7 +200,7 @@ namespace Welririx.CDR.BusinessLicense
                     IReview reReviewObj = (IReview)ServerApplication.NewComponent("Welririx.CDR.BusinessLicense.Review", null, this.CurrentUser);
                     if (reReviewObj != null)
                     {
-                        this.CompList.Add((IComponent)reReviewObj, m_LicReReview);
+                        this.CompList.Add(reReviewObj, m_LicReReview);
                     }
                     //
                     // add the Review Problem object
@@ -210,7 +208,7 @@ namespace Welririx.CDR.BusinessLicense
                     IReviewProblem resolutionInfoObj = (IReviewProblem)ServerApplication.NewComponent("Welririx.CDR.BusinessLicense.ReviewProblem", null, this.CurrentUser);
                     if (resolutionInfoObj != null)
                     {
-                        this.CompList.Add((IComponent)resolutionInfoObj, m_LicResolutionInfo);
+                        this.CompList.Add(resolutionInfoObj, m_LicResolutionInfo);
                     }
 
                     // Starts as false so OnCancelClick and OnClose always have a bool to unbox.
@@ -373,8 +371,8 @@ namespace Welririx.CDR.BusinessLicense
                 if (pageToLoad.Length > 0 &&
                     pageToLoad.CompareTo("LicenseReviewRecordResult.aspx") == 0)
                 {
-                    LicenseReviewRecordResult cvpPage = this.VContext.Page as LicenseReviewRecordResult;
-                    TabPane tbResultInfo = (TabPane)cvpPage.FindControl("tpResultInfo");
+                    LicenseReviewRecordResult resultPage = this.VContext.Page as LicenseReviewRecordResult;
+                    TabPane tbResultInfo = (TabPane)resultPage.FindControl("tpResultInfo");
                     foreach (Control ctl in tbResultInfo.Controls)
                     {
                         TabPage resultTab = ctl as TabPage;
@@ -661,8 +659,8 @@ namespace Welririx.CDR.BusinessLicense
             {
                 // Assumes UPDATED was set, which SetDefaultValues does. Otherwise the unbox
                 // throws.
-                bool bRet = (bool)this.GetStateValue(UPDATED);
-                return this.CloseModalView(bRet);
+                bool updated = (bool)this.GetStateValue(UPDATED);
+                return this.CloseModalView(updated);
             }
 
             /// <summary>
@@ -803,8 +801,7 @@ namespace Welririx.CDR.BusinessLicense
                     // later by the length test, so no invalid-code message appears for it.
                     if (review.ReviewResult.Code.Trim() != "" && !CDRUtils.ValidateFilterCode(CDRProductFamily.BusinessLicense, CDRFilterCodeGroupType.ReviewResult, review.ReviewType.ReviewTypeKey, review.ReviewResult.Code, this.CurrentUser ))
                     {
-                        string errorMessage = "Invalid Review Result";
-                        result = result + this.SetValidationMessage(this.GetDecoratedName("ebReviewResult"), errorMessage);
+                        result = result + this.SetValidationMessage(this.GetDecoratedName("ebReviewResult"), "Invalid Review Result");
                         isResultCodeValid = false;
                     }
 
@@ -833,10 +830,10 @@ namespace Welririx.CDR.BusinessLicense
                             }
                             // Counted before any save, so the resolve popup decision uses the
                             // problems that were open at the start.
-                            bool IsOpenProblem = false;
+                            bool hasOpenProblems = false;
                             if (review.GetOpenProblemCount() > 0)
                             {
-                                IsOpenProblem = true;
+                                hasOpenProblems = true;
                             }
 
                             // Defaults the result-by employee to the current user only when it is
@@ -864,7 +861,7 @@ namespace Welririx.CDR.BusinessLicense
                                 // the flow continues with an empty resolution code.
                                 if (String.IsNullOrEmpty(review.ReviewResult.AutoResolveProblem.Code.Trim()))
                                 {
-                                    if (IsOpenProblem)
+                                    if (hasOpenProblems)
                                     {
                                         result = OpenModalWindow(this.PagePath + "/LicenseReviewResolveInfo.aspx", 500, 336, "Resolve Information");
                                         this.SaveStateValue("CurrentPage", "LicenseReviewResolveInfo.aspx");
@@ -874,12 +871,12 @@ namespace Welririx.CDR.BusinessLicense
 
                                 // An auto-resolve problem dated now. RecordReviewResult gets no
                                 // re-review, so none is scheduled.
-                                IReviewProblem review_Problem = base.NewComponent<IReviewProblem>();
-                                if (review_Problem != null)
+                                IReviewProblem autoResolveProblem = base.NewComponent<IReviewProblem>();
+                                if (autoResolveProblem != null)
                                 {
-                                    review_Problem.Resolution.Code = review.ReviewResult.AutoResolveProblem.Code;
-                                    review_Problem.ResolutionDate = DateTime.Now;
-                                    result = review.RecordReviewResult(null, review_Problem);//record review result
+                                    autoResolveProblem.Resolution.Code = review.ReviewResult.AutoResolveProblem.Code;
+                                    autoResolveProblem.ResolutionDate = DateTime.Now;
+                                    result = review.RecordReviewResult(null, autoResolveProblem);//record review result
                                     if (result.IsSuccess)
                                     {
                                         this.IsClean = true;
@@ -977,9 +974,7 @@ namespace Welririx.CDR.BusinessLicense
             /// <returns></returns>
             public Result OnClose()
             {
-                bool bRet = true;
-                Result result = CloseView(bRet, new object[] { (bool)this.GetStateValue(UPDATED) });
-                return result;
+                return CloseView(true, new object[] { (bool)this.GetStateValue(UPDATED) });
             }
 
             /// <summary>
@@ -1136,10 +1131,10 @@ namespace Welririx.CDR.BusinessLicense
 
                 try
                 {
-                    IReview obj = (IReview)this.CompList.GetByID(m_Review);
-                    if (obj != null)
+                    IReview review = (IReview)this.CompList.GetByID(m_Review);
+                    if (review != null)
                         result = CallChildApplet("Welririx.CDR.BusinessLicense.LicenseReviewProblemApplet", new EventDelegate(this.LoadProblem),
-                            1, obj.ReviewKey, "Add");
+                            1, review.ReviewKey, "Add");
                 }
 
                 catch (System.Exception e)
@@ -1161,10 +1156,10 @@ namespace Welririx.CDR.BusinessLicense
 
                 try
                 {
-                    IReview obj = (IReview)this.CompList.GetByID(m_Review);
-                    if (obj != null)
+                    IReview review = (IReview)this.CompList.GetByID(m_Review);
+                    if (review != null)
                         result = CallChildApplet("Welririx.CDR.BusinessLicense.LicenseReviewProblemApplet", new EventDelegate(this.LoadProblem),
-                            key, obj.ReviewKey, "Update");
+                            key, review.ReviewKey, "Update");
                 }
 
                 catch (System.Exception e)
@@ -1430,23 +1425,23 @@ namespace Welririx.CDR.BusinessLicense
                         }
                         if (!alreadyAdded)
                         {
-                            IReviewDetail addReviewDetail = (IReviewDetail)this.NewComponent("Welririx.CDR.BusinessLicense.ReviewDetail");
-                            addReviewDetail.ReviewDetailType.ReviewDetailTypeKey = detailTypeToAdd;
-                            addReviewDetail.Review.ReviewKey = iRev.ReviewKey;
+                            IReviewDetail newReviewDetail = (IReviewDetail)this.NewComponent("Welririx.CDR.BusinessLicense.ReviewDetail");
+                            newReviewDetail.ReviewDetailType.ReviewDetailTypeKey = detailTypeToAdd;
+                            newReviewDetail.Review.ReviewKey = iRev.ReviewKey;
 
                             // This result is overwritten by Add. Only the Add result decides
                             // commit or rollback.
-                            result = addReviewDetail.BeginTransaction();
-                            result = addReviewDetail.Add();
+                            result = newReviewDetail.BeginTransaction();
+                            result = newReviewDetail.Add();
                             if (result.IsSuccess)
                             {
-                                addReviewDetail.CommitTransaction();
-                                iRev.ReviewDetails.Add(addReviewDetail);
+                                newReviewDetail.CommitTransaction();
+                                iRev.ReviewDetails.Add(newReviewDetail);
                                 gs.BoundDataUpdated = true;
                             }
                             else
                             {
-                                addReviewDetail.RollBackTransaction();
+                                newReviewDetail.RollBackTransaction();
                             }
                         }
                     }

@@ -42,10 +42,9 @@ namespace Welririx.CDR.BusinessLicense
 				object stateInfo = base.GetStateValue("HasAsset");
 				if (stateInfo == null)
 				{
-					Result result;
 					ITemplateSetup template = base.NewComponent<ITemplateSetup>();
 					template.CDRProductFamily = CDRProductFamily.BusinessLicense;
-					result = template.LoadByKey();
+					template.LoadByKey();
 					// The template load result is not checked. If the load fails, ShowAsset keeps
 					// whatever value the component holds by default.
 					bool hasAsset = template.ShowAsset && this.CurrentUser.HasPurchasedServerLicense(LicenseReviewViewerApplet.m_Asset);
@@ -143,9 +142,7 @@ namespace Welririx.CDR.BusinessLicense
 			}
 			else
 			{
-				string sLabel = "NoEditAccess";
-				string sMessage = base.LoadLocalString(sLabel);
-				r = base.OpenMessageBox(sMessage);
+				r = base.OpenMessageBox(base.LoadLocalString("NoEditAccess"));
 			}
 
 			return r;
@@ -954,16 +951,16 @@ namespace Welririx.CDR.BusinessLicense
 			Result r = Result.Success;
 
 			//Get Review Type Component.
-			IReviewType lrevrRevType = ((IReview)this.CompList.GetByID(LicenseReviewViewerApplet.m_REV)).ReviewType;
+			IReviewType reviewType = ((IReview)this.CompList.GetByID(LicenseReviewViewerApplet.m_REV)).ReviewType;
 
 			//Open Review Detail Popup.
-			if (lrevrRevType != null)
+			if (reviewType != null)
 			{
 				//Track the source of this so we can restore the record when the modal window returns
 				VContext.Session[SessionPopupSource] = VContext.SourceID;
 
 				r = this.CallChildApplet("Welririx.CDR.BusinessLicense.LicenseReviewDetailsPopupApplet", new EventDelegate(this.OnReviewDetailPopupClosed),
-					lrevrRevType.ReviewTypeKey, true);
+					reviewType.ReviewTypeKey, true);
 			}
 			return r;
 		}
@@ -1046,19 +1043,19 @@ namespace Welririx.CDR.BusinessLicense
 			//We're doing a save within the popup and doing a refresh on the grid which will
 			//clear the grid component so the popup doesn't know about the updated data.  We need
 			//to ensure it does update the grid by adding the new detail.
-			GridState gLicenseDetails = this.FindGridState("gridReviewDetails");
+			GridState gReviewDetails = this.FindGridState("gridReviewDetails");
 			// The duplicate check runs only for detail type keys above 1. A key of 1 or less
 			// always goes on to be added.
-			if (gLicenseDetails != null && val.Length > 2 && val[2].ToString().Length > 0)
+			if (gReviewDetails != null && val.Length > 2 && val[2].ToString().Length > 0)
 			{
 				IReview lrevRev = (IReview)this.CompList.GetByID(LicenseReviewViewerApplet.m_REV);
 				bool bExists = false;
 				detType = Int32.Parse(val[2].ToString());
 				if (detType > 1)
 				{
-					foreach (IReviewDetail ld in lrevRev.ReviewDetails)
+					foreach (IReviewDetail rd in lrevRev.ReviewDetails)
 					{
-						if (ld.ReviewDetailType.ReviewDetailTypeKey == detType)
+						if (rd.ReviewDetailType.ReviewDetailTypeKey == detType)
 						{
 							bExists = true;
 							break;
@@ -1068,24 +1065,24 @@ namespace Welririx.CDR.BusinessLicense
 				if (!bExists)
 				{
 					//Create the new review detail and save it.
-					IReviewDetail revwrDetail = (IReviewDetail)this.NewComponent("Welririx.CDR.BusinessLicense.ReviewDetail");
-					revwrDetail.ReviewDetailType.ReviewDetailTypeKey = detType;
-					revwrDetail.Review.ReviewKey = lrevRev.ReviewKey;
+					IReviewDetail revDetail = (IReviewDetail)this.NewComponent("Welririx.CDR.BusinessLicense.ReviewDetail");
+					revDetail.ReviewDetailType.ReviewDetailTypeKey = detType;
+					revDetail.Review.ReviewKey = lrevRev.ReviewKey;
 					// The begin result is overwritten by Add. Commit or rollback is chosen only
 					// from the Add result.
-					res = revwrDetail.BeginTransaction();
-					res = revwrDetail.Add();
+					res = revDetail.BeginTransaction();
+					res = revDetail.Add();
 					if (res.IsSuccess)
 					{
-						revwrDetail.CommitTransaction();
-						lrevRev.ReviewDetails.Add(revwrDetail);
+						revDetail.CommitTransaction();
+						lrevRev.ReviewDetails.Add(revDetail);
 
 						//Refresh the grid if a value has been added
-						gLicenseDetails.Refresh(true);
+						gReviewDetails.Refresh(true);
 					}
 					else
 					{
-						revwrDetail.RollBackTransaction();
+						revDetail.RollBackTransaction();
 					}
 				}
 
@@ -1275,24 +1272,24 @@ namespace Welririx.CDR.BusinessLicense
 			if (licType.Trim() != "" && revType.Trim() != "" && status.Trim() != "")
 			{
 				bool result;
-				string[] viewLicAccessPath = new String[] { "CDR", "Business License", "Application Types", licType, "Review", revType,
+				string[] viewRevDetAccessPath = new String[] { "CDR", "Business License", "Application Types", licType, "Review", revType,
 					"View Review", "View Review Details", "View Review Details" };
-				result = CurrentUser.HasAccess(viewLicAccessPath);
-				string[] viewLicStatAccessPath = new String[] { "CDR", "Business License", "Status Codes", "Review",
+				result = CurrentUser.HasAccess(viewRevDetAccessPath);
+				string[] viewRevDetStatAccessPath = new String[] { "CDR", "Business License", "Status Codes", "Review",
 					"View Review", "View Review Details", "View", "Status", status };
-				bool vResult = (result && CurrentUser.HasAccess(viewLicStatAccessPath)); //Gets access for the view otherwise -1
-				string[] deleteLicAccessPath = new String[] { "CDR", "Business License", "Application Types", licType, "Review", revType,
+				bool vResult = (result && CurrentUser.HasAccess(viewRevDetStatAccessPath)); //Gets access for the view otherwise -1
+				string[] deleteRevDetAccessPath = new String[] { "CDR", "Business License", "Application Types", licType, "Review", revType,
 					"View Review", "View Review Details", "Delete" };
-				result = CurrentUser.HasAccess(deleteLicAccessPath);
-				string[] deleteLicStatAccessPath = new String[] { "CDR", "Business License", "Status Codes", "Review",
+				result = CurrentUser.HasAccess(deleteRevDetAccessPath);
+				string[] deleteRevDetStatAccessPath = new String[] { "CDR", "Business License", "Status Codes", "Review",
 					"View Review", "View Review Details", "Delete", "Status", status };
-				bool dResult = (result && CurrentUser.HasAccess(deleteLicStatAccessPath)); //Gets access for the delete otherwise -1
-				string[] addLicAccessPath = new String[] { "CDR", "Business License", "Application Types", licType, "Review", revType,
+				bool dResult = (result && CurrentUser.HasAccess(deleteRevDetStatAccessPath)); //Gets access for the delete otherwise -1
+				string[] addRevDetAccessPath = new String[] { "CDR", "Business License", "Application Types", licType, "Review", revType,
 					"View Review", "View Review Details", "Add" };
-				result = CurrentUser.HasAccess(addLicAccessPath);
-				string[] addLicStatAccessPath = new String[] { "CDR", "Business License", "Status Codes", "Review",
+				result = CurrentUser.HasAccess(addRevDetAccessPath);
+				string[] addRevDetStatAccessPath = new String[] { "CDR", "Business License", "Status Codes", "Review",
 					"View Review", "View Review Details", "Add", "Status", status };
-				bool addResult = (result && CurrentUser.HasAccess(addLicStatAccessPath)); //Gets access for the add otherwise -1
+				bool addResult = (result && CurrentUser.HasAccess(addRevDetStatAccessPath)); //Gets access for the add otherwise -1
 				string sGrid = "gridReviewDetails";
 				Grid gridCtl = (Grid)FindControl(this.GetDecoratedName(sGrid));
 				//On initial load the grids aren't created.  Will get a null reference exception
@@ -2012,7 +2009,7 @@ namespace Welririx.CDR.BusinessLicense
 				}
 				else
 				{
-					base.CallChildApplet("Welririx.CDR.BusinessLicense.LicenseReviewRecordResultGroupApplet", new EventDelegate(this.ReloadInfoViewer), (object[])gridState.SelectedKeys);
+					base.CallChildApplet("Welririx.CDR.BusinessLicense.LicenseReviewRecordResultGroupApplet", new EventDelegate(this.ReloadInfoViewer), gridState.SelectedKeys);
 				}
 			}
 			else
