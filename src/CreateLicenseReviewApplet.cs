@@ -120,7 +120,7 @@ namespace Welririx.CDR.BusinessLicense
             }
             else
             {
-                StrLicenseNumber = ((IEndorsementBase)(IEndorsement)objKey).LicenseApplication.LicenseNumber;
+                StrLicenseNumber = ((IEndorsement)objKey).LicenseApplication.LicenseNumber;
                 SaveStateValue("InitialAPNo", StrLicenseNumber);
 
                 // The activity is registered only when the component factory returns one; a null
@@ -144,11 +144,11 @@ namespace Welririx.CDR.BusinessLicense
             if (StrLicenseNumber != null && StrLicenseNumber.Length > 0)
             {
                 IReview objTradeReview = (IReview)CompList.GetByID(m_REVIEW);
-                ((ILicenseApplication)objTradeReview.LicenseApplication).LicenseNumber = StrLicenseNumber;
+                objTradeReview.LicenseApplication.LicenseNumber = StrLicenseNumber;
                 ILicenseApplication oLic = (ILicenseApplication)CompList.GetByID("LicenseApplication");
                 if (oLic != null)
                 {
-                    ((ILicenseApplication)oLic).LicenseNumber = StrLicenseNumber;
+                    oLic.LicenseNumber = StrLicenseNumber;
                 }
             }//end if
             return eResult;
@@ -162,11 +162,11 @@ namespace Welririx.CDR.BusinessLicense
             Welririx.UI.Web.Controls.EditBox ebLicenseNumber = (Welririx.UI.Web.Controls.EditBox)FindControl("ebLicenseNumber");
             // Read once and cleared right after, so the lock applies only to the first load after
             // InitView.
-            string str = (string)GetStateValue("InitialAPNo");
+            string initialLicenseNumber = (string)GetStateValue("InitialAPNo");
 
             if (ebLicenseNumber != null)
             {
-                if (str != null && str.Length > 0)
+                if (initialLicenseNumber != null && initialLicenseNumber.Length > 0)
                 {
                     ebLicenseNumber.Enabled = false;
                 }
@@ -269,9 +269,9 @@ namespace Welririx.CDR.BusinessLicense
             //prevents user from having negative actual time 
             if (actualTime.Length > 0 && actualTime.Contains("-"))
             {
-                string tempID = "NegativeActualTime";
+                string messageId = "NegativeActualTime";
                 Page.AddCommand(new CmdSetValidationMsg(this.ebActualTime.ID,
-                    this.LoadLocalString(tempID, tempID)));
+                    this.LoadLocalString(messageId, messageId)));
                 return eResult;
             }
             //- end check
@@ -290,9 +290,9 @@ namespace Welririx.CDR.BusinessLicense
 
                     StrReviewType = (string)GetControlValContaining("ebReviewType");
                     StrDescription = (string)GetControlValContaining("ebReviewDescription");
-                    ((ILicenseApplication)objTradeReview.LicenseApplication).LicenseNumber = (string)GetControlValue("ebLicenseNumber");
-                    ((IComponent)objTradeReview.LicenseApplication).LoadByID();
-                    ((ILicenseType)objTradeReview.ReviewType.LicenseType).LicenseTypeKey = ((ILicenseType)((ILicenseApplication)objTradeReview.LicenseApplication).LicenseType).LicenseTypeKey;
+                    objTradeReview.LicenseApplication.LicenseNumber = (string)GetControlValue("ebLicenseNumber");
+                    objTradeReview.LicenseApplication.LoadByID();
+                    objTradeReview.ReviewType.LicenseType.LicenseTypeKey = objTradeReview.LicenseApplication.LicenseType.LicenseTypeKey;
 
                     //check to see if duplicate records on a review type
                     if (StrDescription == "")
@@ -302,7 +302,7 @@ namespace Welririx.CDR.BusinessLicense
 
                         OpColl.Add(new IDOperativeByCommonID("CDR.BusinessLicense"
                             , "ReviewType.LicenseType", ComparisonOperator.EqualTo,
-                                ((ILicenseType)((ILicenseApplication)objTradeReview.LicenseApplication).LicenseType).LicenseTypeKey));
+                                objTradeReview.LicenseApplication.LicenseType.LicenseTypeKey));
                         OpColl.Add(new IDOperativeByCommonID("CDR.BusinessLicense"
                                 , "ReviewType.Code", ComparisonOperator.Like, StrReviewType));
                         ReviewTypeColl.Load(OpColl);
@@ -320,7 +320,7 @@ namespace Welririx.CDR.BusinessLicense
                         {
                             IReviewType ReviewTypeBO = NewComponent<IReviewType>();
                             ReviewTypeBO.Code = StrReviewType;
-                            ReviewTypeBO.LicenseType.LicenseTypeKey = ((ILicenseType)((ILicenseApplication)objTradeReview.LicenseApplication).LicenseType).LicenseTypeKey;
+                            ReviewTypeBO.LicenseType.LicenseTypeKey = objTradeReview.LicenseApplication.LicenseType.LicenseTypeKey;
                             ReviewTypeBO.Load();
                             // if we are here we have either had a match of review type or a single 
                             //review type pulled from the PopulatePickListGrid redirect
@@ -350,7 +350,7 @@ namespace Welririx.CDR.BusinessLicense
                     // employee as scheduler.
                     if (objTradeReview.ScheduledDateTime != DateTime.MinValue)
                     {
-                        objTradeReview.ScheduledBy.EmployeeID = ((IAccessUser)CurrentUser).Employee.EmployeeID;
+                        objTradeReview.ScheduledBy.EmployeeID = CurrentUser.Employee.EmployeeID;
                     }
                     
                     if (ForEndorsements)
@@ -417,7 +417,7 @@ namespace Welririx.CDR.BusinessLicense
                                     int licKey = objTradeReview.LicenseApplication.LicenseKey;
                                     // The key doubles as the text appended to the success message,
                                     // e.g. "Successfully created Review #" followed by 42.
-                                    string originalReviewDesc = objTradeReview.ReviewKey.ToString();
+                                    string reviewKeyText = objTradeReview.ReviewKey.ToString();
                                     int reviewKey = objTradeReview.ReviewKey;
 
                                     // With a parent, close back to it; opened standalone, go home
@@ -429,7 +429,7 @@ namespace Welririx.CDR.BusinessLicense
                                         , "1"
                                         , licKey
                                         , LoadLocalString("Welririx.CDR.Msg.SuccessfullyCreated", "Successfully created Review #")
-                                        , originalReviewDesc
+                                        , reviewKeyText
                                         , ""
                                         , "Welririx.CDR.BusinessLicense.LicenseReviewViewerApplet"
                                         , reviewKey
@@ -444,7 +444,7 @@ namespace Welririx.CDR.BusinessLicense
                                         , "1"
                                         , licKey
                                         , LoadLocalString("Welririx.CDR.Msg.SuccessfullyCreated", "Successfully created Review #")
-                                        , originalReviewDesc
+                                        , reviewKeyText
                                         , ""
                                         , "Welririx.CDR.BusinessLicense.LicenseReviewViewerApplet"
                                         , reviewKey
@@ -559,7 +559,7 @@ namespace Welririx.CDR.BusinessLicense
                                     // empty or a single space.
                                     if (objReview.ResultBy.EmployeeID.CompareTo(" ") == 0 || objReview.ResultBy.EmployeeID.Length <= 0)
                                     {
-                                        objReview.ResultBy.EmployeeID = ((IAccessUser)CurrentUser).Employee.EmployeeID;
+                                        objReview.ResultBy.EmployeeID = CurrentUser.Employee.EmployeeID;
                                     }
                                 }
                             }
@@ -628,7 +628,7 @@ namespace Welririx.CDR.BusinessLicense
             Result eResult = Result.Success;
 
             object[] objParams = new object[1];
-            objParams[0] = (bool)true;
+            objParams[0] = true;
             // The popup target is this request's source control; PopupClosed writes the chosen
             // value back into it.
             VContext.Session[SessionPopupSource] = VContext.SourceID;

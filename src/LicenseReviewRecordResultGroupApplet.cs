@@ -60,7 +60,7 @@ namespace Welririx.CDR.BusinessLicense
 
 		#endregion
 
-		#region State Propertys
+		#region State Properties
 
 		private bool DisplayViolations 
 		{
@@ -85,9 +85,7 @@ namespace Welririx.CDR.BusinessLicense
 		///		kept for subsequent pages.
 		protected override Result RetrieveStateSettings()
 		{
-			Result result = base.RetrieveStateSettings();
-
-			return result;
+			return base.RetrieveStateSettings();
 		}
 
 		protected override void CleanUpStateSettings()
@@ -143,9 +141,9 @@ namespace Welririx.CDR.BusinessLicense
 				if(newReReview != null)
 					this.CompList.Add(newReReview, m_LICENSEREREVIEW);
 	
-				IReviewProblem newSearch = (IReviewProblem) ServerApplication.NewComponent("Welririx.CDR.BusinessLicense.ReviewProblem",null,CurrentUser);
-				if(newSearch != null)
-					this.CompList.Add(newSearch,m_LICENSECOMPLIANCEINFO);
+				IReviewProblem newReviewProblem = (IReviewProblem) ServerApplication.NewComponent("Welririx.CDR.BusinessLicense.ReviewProblem",null,CurrentUser);
+				if(newReviewProblem != null)
+					this.CompList.Add(newReviewProblem,m_LICENSECOMPLIANCEINFO);
 
 				IReviewProblemCollection newProblems = (IReviewProblemCollection) ServerApplication.NewComponent("Welririx.CDR.BusinessLicense.ReviewProblemCollection",null,CurrentUser);
 				if(newProblems != null)
@@ -472,9 +470,9 @@ namespace Welririx.CDR.BusinessLicense
 						if (NoAccess)
 						{
 							//User should not be allowed to record review results without sufficient access rights
-							string[] Reviews = new String[CheckAccessKeys.Count];
-							CheckAccessKeys.CopyTo(Reviews);
-							OpenMessageBox(this.LoadLocalString("RecordResultsInsufficientAccessRights", string.Join(", ", Reviews)));
+							string[] deniedKeys = new String[CheckAccessKeys.Count];
+							CheckAccessKeys.CopyTo(deniedKeys);
+							OpenMessageBox(this.LoadLocalString("RecordResultsInsufficientAccessRights", string.Join(", ", deniedKeys)));
 						}
 
 						if (invalidFilterCode != "")
@@ -506,7 +504,7 @@ namespace Welririx.CDR.BusinessLicense
 			Result result = Result.Success;
 
 			// Always true here, so the recording block below always runs after validation.
-			bool closemodel = true;
+			bool closeModal = true;
 
 			if (this.ValidatePageControls())
 			{
@@ -531,7 +529,7 @@ namespace Welririx.CDR.BusinessLicense
 						rereview.IsAssigned = false;
 					}
 		
-					if(closemodel)
+					if(closeModal)
 					{
 						// Re-reschedule date filled in so record result and close window...
 
@@ -586,9 +584,9 @@ namespace Welririx.CDR.BusinessLicense
 							if (NoAccess)
 							{
 								//User should not be allowed to record review results without sufficient access rights
-								string[] Reviews = new String[CheckAccessKeys.Count];
-								CheckAccessKeys.CopyTo(Reviews);
-								OpenMessageBox(this.LoadLocalString("RecordResultsInsufficientAccessRights", string.Join(", ", Reviews)));
+								string[] deniedKeys = new String[CheckAccessKeys.Count];
+								CheckAccessKeys.CopyTo(deniedKeys);
+								OpenMessageBox(this.LoadLocalString("RecordResultsInsufficientAccessRights", string.Join(", ", deniedKeys)));
 							}
 
 							if (invalidFilterCode != "")
@@ -673,9 +671,9 @@ namespace Welririx.CDR.BusinessLicense
 					if (NoAccess)
 					{
 						//User should not be allowed to record review results without sufficient access rights
-						string[] Reviews = new String[CheckAccessKeys.Count];
-						CheckAccessKeys.CopyTo(Reviews);
-						OpenMessageBox(this.LoadLocalString("RecordResultsInsufficientAccessRights", string.Join(", ", Reviews)));
+						string[] deniedKeys = new String[CheckAccessKeys.Count];
+						CheckAccessKeys.CopyTo(deniedKeys);
+						OpenMessageBox(this.LoadLocalString("RecordResultsInsufficientAccessRights", string.Join(", ", deniedKeys)));
 					}
 
 					if (invalidFilterCode != "")
@@ -783,13 +781,13 @@ namespace Welririx.CDR.BusinessLicense
 				{
 					if (grdReviewProblems.SelectedRows.Count > 0)
 					{
-						GridState.GridRowCollection ProblemCollection = grdReviewProblems.SelectedRows;
+						GridState.GridRowCollection selectedRows = grdReviewProblems.SelectedRows;
 
 						IReviewProblemCollection reviewProblemCollection = (IReviewProblemCollection)NewComponent("Welririx.CDR.BusinessLicense.ReviewProblemCollection", CurrentUser);
 
 						if (reviewProblemCollection != null)
 						{
-							foreach (GridState.GridRow grdRow in ProblemCollection)
+							foreach (GridState.GridRow grdRow in selectedRows)
 							{
 								GridState.GridCell cell = grdRow.Cells.GetByInternalColumnID("ReviewProblemKey");
 								// Stops at the first failed load or a cell not bound to
