@@ -219,11 +219,11 @@ namespace Welririx.CDR.BusinessLicense
 
 			if (ValidatePageControls())
 			{
-				ILog evenlog	= (ILog)CompList.GetByID(m_Log);
-				if (evenlog != null)
+				ILog eventLog	= (ILog)CompList.GetByID(m_Log);
+				if (eventLog != null)
 				{
-					IReview app = (IReview)CompList.GetByID(m_TradeReview);
-					if (app != null)
+					IReview review = (IReview)CompList.GetByID(m_TradeReview);
+					if (review != null)
 					{
 						// If the flag is missing from state, neither add nor update runs. The flag
 						// is still cleared and the popup closed when result is success.
@@ -233,12 +233,12 @@ namespace Welririx.CDR.BusinessLicense
 							if (isAddNotUpdate == false)
 							{
 								//Update the event log through generic update
-								result += UpdateEventLog(evenlog, app);
+								result += UpdateEventLog(eventLog, review);
 							}
 							else
 							{
 								//Add the new log through generic add
-								result += AddEventLog(evenlog, app);
+								result += AddEventLog(eventLog, review);
 							}
 						}
 					}
@@ -261,11 +261,11 @@ namespace Welririx.CDR.BusinessLicense
 		{
 			Result result				= Result.Success;
 
-			IReview app					= (IReview)CompList.GetByID(m_TradeReview);
-			if (app != null)
+			IReview review					= (IReview)CompList.GetByID(m_TradeReview);
+			if (review != null)
 			{
-				//Refresh the loaded app so it contain latest data from the database
-				result					+= app.LoadByKey();
+				//Refresh the loaded review so it contain latest data from the database
+				result					+= review.LoadByKey();
 				if (result.IsSuccess)
 				{
 					//Refresh the data within the grid table
@@ -281,25 +281,25 @@ namespace Welririx.CDR.BusinessLicense
 			return result;
 		}
 
-		public Result AddEventLog(ILog eventlog, IReview app)
+		public Result AddEventLog(ILog eventLog, IReview review)
 		{
 			Result result						= Result.Success;
 
 			// A new log is tied to both the current review and its license application before
 			// insert.
-			eventlog.Review.ReviewKey			= app.ReviewKey;
-			eventlog.LicenseApplication.LicenseKey = app.LicenseApplication.LicenseKey;
+			eventLog.Review.ReviewKey			= review.ReviewKey;
+			eventLog.LicenseApplication.LicenseKey = review.LicenseApplication.LicenseKey;
 
-			result								+= eventlog.AddLog();
+			result								+= eventLog.AddLog();
 
 			return result;
 		}
 
-		public Result UpdateEventLog(ILog eventlog, IReview app)
+		public Result UpdateEventLog(ILog eventLog, IReview review)
 		{
 			Result result						= Result.Success;
 
-			result								+= eventlog.UpdateLog();
+			result								+= eventLog.UpdateLog();
 		
 			return result;
 		}
@@ -321,10 +321,10 @@ namespace Welririx.CDR.BusinessLicense
 			Result result						= Result.Success;
 
 			//Create a new instance of the log
-			ILog evenlog	= (ILog)CompList.GetByID(m_Log);
-			if (evenlog != null)
+			ILog eventLog	= (ILog)CompList.GetByID(m_Log);
+			if (eventLog != null)
 			{
-				result							+= evenlog.Clear();
+				result							+= eventLog.Clear();
 				
 				//Store the action flag as add new. This add flag will be retrieve when the popup window is sumbit.
 				this.SaveStateValue(m_STATE_IsAddNotUpdate, true);
@@ -343,20 +343,20 @@ namespace Welririx.CDR.BusinessLicense
 			if (obj != null)
 			{
 				//Create a new instance of the log
-				ILog evenlog	= (ILog)CompList.GetByID(m_Log);
-				if (evenlog != null)
+				ILog eventLog	= (ILog)CompList.GetByID(m_Log);
+				if (eventLog != null)
 				{
-					result						+= evenlog.Clear();
+					result						+= eventLog.Clear();
 
 					if (result.IsSuccess)
 					{
 						GridState grid			= (GridState)GetControlValueContaining("gEventLog");
 						// obj[0] must be a boxed int log key. Any other type throws an
 						// InvalidCastException.
-						evenlog.LogKey				= (int)obj[0];
+						eventLog.LogKey				= (int)obj[0];
 
 						//Retrieve the details for this log based on the id.
-						result					+= evenlog.LoadByKey();
+						result					+= eventLog.LoadByKey();
 					}
 
 					if (result.IsSuccess)
@@ -383,10 +383,10 @@ namespace Welririx.CDR.BusinessLicense
 			string gridID = GetGridID("gEventLog");
 			if (gridID != null)
 			{
-				object retVal	= GetControlValue(gridID);
-				if (retVal is GridState)
+				object gridValue	= GetControlValue(gridID);
+				if (gridValue is GridState)
 				{
-					ArrayList deletedKeyList = ((GridState)retVal).DeletedKeys;
+					ArrayList deletedKeyList = ((GridState)gridValue).DeletedKeys;
 					// A delete runs only when exactly one key was marked. With zero or several
 					// keys, nothing is deleted, but the grid is still refreshed.
 					if (deletedKeyList.Count == 1)
@@ -411,10 +411,10 @@ namespace Welririx.CDR.BusinessLicense
 							}
 						}
 					}
-					IReview app	= (IReview)CompList.GetByID(m_TradeReview);
-					if (app != null && app.ReviewKey > 1)
+					IReview review	= (IReview)CompList.GetByID(m_TradeReview);
+					if (review != null && review.ReviewKey > 1)
 					{
-						app.LoadByKey();
+						review.LoadByKey();
 						GridState grid	= (GridState)GetControlValue(gridID);
 						if (grid != null)
 						{
@@ -523,16 +523,16 @@ namespace Welririx.CDR.BusinessLicense
 
 					}
 					
-					IReview app				= (IReview)(CompList.GetByID(m_TradeReview));
-					if (app != null)
+					IReview review				= (IReview)(CompList.GetByID(m_TradeReview));
+					if (review != null)
 					{
 						// Each right combines the parent's base path with a status-specific path,
 						// using the status code of the application's current license. With no
 						// review loaded, every right stays false.
-						hasAdd				= CurrentUser.HaveAccRight(baseAccessPath + "View Log/View Log/Add", reviewPath + "Add/Status/" + app.LicenseApplication.BusinessLicenseStatus.Code);
-						hasUpdate			= CurrentUser.HaveAccRight(baseAccessPath + "View Log/View Log/Update", reviewPath + "Update/Status/" + app.LicenseApplication.BusinessLicenseStatus.Code);
-						hasDelete			= CurrentUser.HaveAccRight(baseAccessPath + "View Log/View Log/Delete", reviewPath + "Delete/Status/" + app.LicenseApplication.BusinessLicenseStatus.Code);
-						hasView				= CurrentUser.HaveAccRight(baseAccessPath + "View Log/View Log/View Log", reviewPath + "View/Status/" + app.LicenseApplication.BusinessLicenseStatus.Code);
+						hasAdd				= CurrentUser.HaveAccRight(baseAccessPath + "View Log/View Log/Add", reviewPath + "Add/Status/" + review.LicenseApplication.BusinessLicenseStatus.Code);
+						hasUpdate			= CurrentUser.HaveAccRight(baseAccessPath + "View Log/View Log/Update", reviewPath + "Update/Status/" + review.LicenseApplication.BusinessLicenseStatus.Code);
+						hasDelete			= CurrentUser.HaveAccRight(baseAccessPath + "View Log/View Log/Delete", reviewPath + "Delete/Status/" + review.LicenseApplication.BusinessLicenseStatus.Code);
+						hasView				= CurrentUser.HaveAccRight(baseAccessPath + "View Log/View Log/View Log", reviewPath + "View/Status/" + review.LicenseApplication.BusinessLicenseStatus.Code);
 					}
 
 					Grid grid				= (Grid)FindControl(GetDecoratedName("gEventLog"));
@@ -569,14 +569,14 @@ namespace Welririx.CDR.BusinessLicense
 		{
 			Result result				= Result.Success;
 
-			IReview app					= (IReview)CompList.GetByID(m_TradeReview);
-			if (app != null)
+			IReview review					= (IReview)CompList.GetByID(m_TradeReview);
+			if (review != null)
 			{
-				app.Clear();
+				review.Clear();
 				// PrimaryKey must be a boxed int, otherwise the cast throws. Rights are recomputed
 				// only after a successful load, because they depend on the loaded status.
-				app.ReviewKey			= (int)PrimaryKey;
-				result					= app.LoadByKey();
+				review.ReviewKey			= (int)PrimaryKey;
+				result					= review.LoadByKey();
 
 				GridState grid			= (GridState)GetControlValueContaining("gEventLog");
 				if (grid != null)

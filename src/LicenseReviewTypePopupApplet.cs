@@ -285,22 +285,22 @@ namespace Welririx.CDR.BusinessLicense
 				string effectCheck = GetDecoratedName("ckEffectiveOnly");
 				if (effectCheck == null || (bool)GetControlValue(effectCheck))
 				{
-					string dbgName = "CDR.BusinessLicense";
+					string dbGroup = "CDR.BusinessLicense";
 					string member = "ReviewType";
 
-					DBOperativeCollection wheres1 = new DBOperativeCollection();
-					wheres1.Add(new IDOperativeByCommonID(dbgName, member + ".EffectiveDate",
+					DBOperativeCollection effectiveDateWheres = new DBOperativeCollection();
+					effectiveDateWheres.Add(new IDOperativeByCommonID(dbGroup, member + ".EffectiveDate",
 						ComparisonOperator.IS, "null"));
-					wheres1.Add(new IDOperativeByCommonID(dbgName, member + ".EffectiveDate",
+					effectiveDateWheres.Add(new IDOperativeByCommonID(dbGroup, member + ".EffectiveDate",
 						ComparisonOperator.LessThanEquals, ServerApplication.GetDateToday()));
-					wheres.Add(new IDOpNestCollection(wheres1, Concatinator.OR, Concatinator.AND));
+					wheres.Add(new IDOpNestCollection(effectiveDateWheres, Concatinator.OR, Concatinator.AND));
 
-					DBOperativeCollection wheres2 = new DBOperativeCollection();
-					wheres2.Add(new IDOperativeByCommonID(dbgName, member + ".ExpireDate",
+					DBOperativeCollection expireDateWheres = new DBOperativeCollection();
+					expireDateWheres.Add(new IDOperativeByCommonID(dbGroup, member + ".ExpireDate",
 						ComparisonOperator.IS, "null"));
-					wheres2.Add(new IDOperativeByCommonID(dbgName, member + ".ExpireDate",
+					expireDateWheres.Add(new IDOperativeByCommonID(dbGroup, member + ".ExpireDate",
 						ComparisonOperator.GreaterThanEquals, ServerApplication.GetDateToday()));
-					wheres.Add(new IDOpNestCollection(wheres2, Concatinator.OR, Concatinator.AND));
+					wheres.Add(new IDOpNestCollection(expireDateWheres, Concatinator.OR, Concatinator.AND));
 				}
 				result = base.PerformSearch(wheres, substitute);
 			}
@@ -351,25 +351,25 @@ namespace Welririx.CDR.BusinessLicense
             // Skipped when the permission check failed, leaving the table as it stands.
             if (result.IsSuccess)
             {
-                IReviewType rpWork = (IReviewType)NewComponent("Welririx.CDR.BusinessLicense.ReviewType", CurrentUser);
+                IReviewType reviewType = (IReviewType)NewComponent("Welririx.CDR.BusinessLicense.ReviewType", CurrentUser);
 
-                if (rpWork != null)
+                if (reviewType != null)
                 {
                     //Build a list of rows that should not be displayed
                     System.Collections.ArrayList removeRows = new System.Collections.ArrayList();
                     foreach (System.Data.DataRow tableRow in table.Rows)
                     {
-                        rpWork.Clear();
-                        rpWork.Code = tableRow["REVIEWTYPE"].ToString();
-                        rpWork.Load();
+                        reviewType.Clear();
+                        reviewType.Code = tableRow["REVIEWTYPE"].ToString();
+                        reviewType.Load();
                         
                         // Unless ShowAllTypes is set, a type tied to a process stage (key above 1)
                         // is kept only when its stage's endorsement use matches ForEndorsements.
                         // Example: stage used for endorsement, ForEndorsements false, row removed;
                         // both true, row kept. Types with stage 1 or less are always kept.
-                        if (!this.ShowAllTypes && rpWork.AddOnProcessState.ProcessStateKey > 1 &&
-                            (!rpWork.AddOnProcessState.IsUsedForEndorsement || !this.ForEndorsements) &&
-                            (rpWork.AddOnProcessState.IsUsedForEndorsement || this.ForEndorsements))
+                        if (!this.ShowAllTypes && reviewType.AddOnProcessState.ProcessStateKey > 1 &&
+                            (!reviewType.AddOnProcessState.IsUsedForEndorsement || !this.ForEndorsements) &&
+                            (reviewType.AddOnProcessState.IsUsedForEndorsement || this.ForEndorsements))
                             removeRows.Add(tableRow);
                     }
                     //Remove rows that should not be displayed
@@ -393,18 +393,17 @@ namespace Welririx.CDR.BusinessLicense
         {
             Result result = Result.Success;
             System.Collections.ArrayList removeRows = new System.Collections.ArrayList();
-            ILicenseType t = (ILicenseType)NewComponent("Welririx.CDR.BusinessLicense.LicenseType");
-            if (t != null && this.VContext.Session[this.SessionApplTypeKey] != null)
+            ILicenseType licenseType = (ILicenseType)NewComponent("Welririx.CDR.BusinessLicense.LicenseType");
+            if (licenseType != null && this.VContext.Session[this.SessionApplTypeKey] != null)
             {
                 IReview oReview = (IReview)CompList.GetByID(m_Review);
                 string sStatusCode = oReview != null ? oReview.LicenseApplication.BusinessLicenseStatus.Code : (string)this.VContext.Session[this.SessionApplStatusCode];
                 if (sStatusCode != null)
                 {
-                    int nApplTypeKey = (int)this.VContext.Session[this.SessionApplTypeKey];
-                    t.LicenseTypeKey = nApplTypeKey;
-                    t.LoadByKey();
+                    licenseType.LicenseTypeKey = (int)this.VContext.Session[this.SessionApplTypeKey];
+                    licenseType.LoadByKey();
 
-                    string strLicType = t.LicenseType;
+                    string strLicType = licenseType.LicenseType;
 
                     foreach (System.Data.DataRow tableRow in table.Rows)
                     {

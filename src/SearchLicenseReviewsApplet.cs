@@ -34,7 +34,6 @@ namespace Welririx.CDR.BusinessLicense
 				// until CleanUpStateSettings clears the cached value.
 				if (GetStateValue("HasAsset") == null)
 				{
-					Result sResult = Welririx.Core.Result.Success;
 					ITemplateSetup oSetup = NewComponent<ITemplateSetup>();
 					oSetup.CDRProductFamily = CDRProductFamily.Review;
 					oSetup.LoadByKey();
@@ -102,13 +101,12 @@ namespace Welririx.CDR.BusinessLicense
 							if (iReview != null)
 							{
 								iReview.ReviewKey = reviewKey;
-								sResult = ((IComponent)iReview).LoadByKey();
+								sResult = iReview.LoadByKey();
 								if (sResult.IsSuccess)
 								{
 									// The review key is shown as read back by LoadByKey, so the
 									// label confirms that the record exists.
-									string sLabelString = "  Delete Review # " + iReview.ReviewKey + "?";
-									lblDelConfirm.Text = sLabelString;
+									lblDelConfirm.Text = "  Delete Review # " + iReview.ReviewKey + "?";
 								}
 							}
 						}
@@ -315,7 +313,7 @@ namespace Welririx.CDR.BusinessLicense
 			if (iReview != null)
 			{
 				iReview.ReviewKey = nSelectedKey;
-				result = ((IComponent)iReview).LoadByKey();
+				result = iReview.LoadByKey();
 				if (result.IsSuccess)
 				{
 					// Deletion goes through the owning licence application and not through the
@@ -339,22 +337,22 @@ namespace Welririx.CDR.BusinessLicense
 		ArrayList GetSelectedReviews()
 		{
 			ArrayList retVal = null;
-			string selectedKey = "";
+			string gridKey = "";
 
-			// Only the first control ending in gTradeReviews is used. If none matches, selectedKey
+			// Only the first control ending in gTradeReviews is used. If none matches, gridKey
 			// stays empty rather than null.
 			foreach (DictionaryEntry de in VContext.ControlValues)
 			{
 				if (de.Key.ToString().EndsWith("gTradeReviews"))
 				{
-					selectedKey = de.Key.ToString();
+					gridKey = de.Key.ToString();
 					break;
 				}
 			}
 
-			if (selectedKey != null)
+			if (gridKey != null)
 			{
-				GridState gs = GetControlValue(selectedKey) as GridState;
+				GridState gs = GetControlValue(gridKey) as GridState;
 				if (gs != null && gs.SelectedRows.Count > 0)
 				{
 					retVal = new ArrayList(gs.SelectedRows.Count);
@@ -383,20 +381,20 @@ namespace Welririx.CDR.BusinessLicense
 		int GetReviewKey()
 		{
 			int retVal = 0;
-			string selectedKey = "";
+			string gridKey = "";
 
 			foreach (DictionaryEntry de in VContext.ControlValues)
 			{
 				if (de.Key.ToString().EndsWith("gTradeReviews"))
 				{
-					selectedKey = de.Key.ToString();
+					gridKey = de.Key.ToString();
 					break;
 				}
 			}
 
-			if (selectedKey != null)
+			if (gridKey != null)
 			{
-				GridState gs = GetControlValue(selectedKey) as GridState;
+				GridState gs = GetControlValue(gridKey) as GridState;
 				if (gs != null)
 				{
 					// Delete acts on exactly one review; selecting more than one returns 0 after
