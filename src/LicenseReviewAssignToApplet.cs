@@ -98,10 +98,10 @@ namespace Welririx.CDR.BusinessLicense
                     CompList.Clear();
                 }
 
-                IReview obj = (IReview)ServerApplication.NewComponent("Welririx.CDR.BusinessLicense.Review", null, CurrentUser);
-                if (obj != null)
+                IReview review = (IReview)ServerApplication.NewComponent("Welririx.CDR.BusinessLicense.Review", null, CurrentUser);
+                if (review != null)
                 {
-                    CompList.Add(obj, m_TradeReview);
+                    CompList.Add(review, m_TradeReview);
                 }
             }
             catch (Exception exc)

@@ -53,12 +53,12 @@ namespace Welririx.CDR.BusinessLicense
 					{
 						// Seeds the component list with one Review assigned to the current user;
 						// if NewComponent returns null, the list stays empty.
-						IReview Reviews = (IReview)ServerApplication.NewComponent("Welririx.CDR.BusinessLicense.Review", null, this.CurrentUser);
+						IReview review = (IReview)ServerApplication.NewComponent("Welririx.CDR.BusinessLicense.Review", null, this.CurrentUser);
 
-						if (Reviews != null)
+						if (review != null)
 						{
-							Reviews.AssignedTo.EmployeeID = this.CurrentUser.Employee.EmployeeID;
-							this.CompList.Add(Reviews, m_REV);
+							review.AssignedTo.EmployeeID = this.CurrentUser.Employee.EmployeeID;
+							this.CompList.Add(review, m_REV);
 						}
 					}
 				}
@@ -134,8 +134,7 @@ namespace Welririx.CDR.BusinessLicense
 			// Saved so LoadDataTableToGridState can fall back to this ID when no grid ID was set.
 			SaveStateValue("GridID", grid.ID);
 
-			string ReviewerID = user.Employee.EmployeeID;
-			SaveStateValue("ReviewerID", ReviewerID);
+			SaveStateValue("ReviewerID", user.Employee.EmployeeID);
 
 			DataTablePager dataTablePager;
 			ReturnDataTable(user.Employee.EmployeeID, out dataTablePager);
@@ -215,7 +214,7 @@ namespace Welririx.CDR.BusinessLicense
 			if(o != null)
 				Key = (int)o;
             if (Key > 1)
-				CallChildApplet("Welririx.CDR.BusinessLicense.LicenseReviewRecordResultApplet", new EventDelegate(ReloadReview2), Key);
+				CallChildApplet("Welririx.CDR.BusinessLicense.LicenseReviewRecordResultApplet", new EventDelegate(OnRecordResultClosed), Key);
 			return rtn;
 		}
 
@@ -251,7 +250,7 @@ namespace Welririx.CDR.BusinessLicense
 		/// <summary>
 		/// Delegate-shaped wrapper so the child applet's close event can trigger a reload.
 		/// </summary>
-		public Result ReloadReview2(params object[] obj)
+		public Result OnRecordResultClosed(params object[] obj)
 		{
 			return ReloadReview();
 		}
@@ -269,7 +268,7 @@ namespace Welririx.CDR.BusinessLicense
 			{
 				// Chooses a live grid control when in the view page, otherwise the stored grid
 				// state.
-				bool InParentPage = base.InViewPage;
+				bool inViewPage = base.InViewPage;
 				DataTablePager dataTablePager = null;
 								
                 if (sEmployeeID == null)
@@ -279,7 +278,7 @@ namespace Welririx.CDR.BusinessLicense
 
 				if (rtn.IsSuccess)
 				{
-					if (InParentPage)
+					if (inViewPage)
 						rtn = LoadDataTableToGrid(dataTablePager, m_DispGridId);
 					else
 						rtn = LoadDataTableToGridState(dataTablePager, m_DispGridId);
@@ -359,9 +358,9 @@ namespace Welririx.CDR.BusinessLicense
 				dbCols.Add(new IDOperativeByCommonID("CDR.BusinessLicense", "Review.LicenseApplication.LicenseType.LicenseType"));
 				dbCols.Add(new IDOperativeByCommonID("CDR.BusinessLicense", "Review.LicenseApplication.LicenseKey"));
 
-				Welririx.Property.IAddress Address = (IAddress)ServerApplication.NewComponent("Welririx.Property.Address", null, base.CurrentUser);
+				Welririx.Property.IAddress address = (IAddress)ServerApplication.NewComponent("Welririx.Property.Address", null, base.CurrentUser);
 				// Adds the address columns to dbCols, so it must follow the plain column list.
-				rtn = Address.GetSearchParams("CDR.BusinessLicense", "Review.LicenseApplication.Address", dbCols, null, null, false, false);
+				rtn = address.GetSearchParams("CDR.BusinessLicense", "Review.LicenseApplication.Address", dbCols, null, null, false, false);
 
 				DBOperativeCollection dbOps = new DBOperativeCollection();
 				dbOps.Add(new IDOperativeByCommonID("CDR.BusinessLicense", "Review.AssignedTo", ComparisonOperator.eq, sEmployeeID));
@@ -375,8 +374,8 @@ namespace Welririx.CDR.BusinessLicense
                 // giving AssignedTo AND NoResult AND (expiry after today OR expiry null).
                 dbOps.Add(new IDOpNestCollection(outstandingReviewClause, Concatinator.or, Concatinator.and));
 				
-				DataSource m_ds = new DataSource();
-				if (m_ds != null)
+				DataSource dataSource = new DataSource();
+				if (dataSource != null)
 				{
 					SchemaLoader sl = ServerApplication.GetSchemaLoader(base.CurrentUser.GetProvider());
 					CDBSchema Schema = null;
@@ -388,18 +387,18 @@ namespace Welririx.CDR.BusinessLicense
 					rtn = sl.AddToSchemaByCommonID("CDR.BusinessLicense", "Review.LicenseApplication.LicenseType", ref Schema);
 					if (!rtn.IsSuccess)
 						return rtn;
-					rtn = Address.AddTablesToSchema(sl, "CDR.BusinessLicense", "Review.LicenseApplication.Address", ref Schema);
+					rtn = address.AddTablesToSchema(sl, "CDR.BusinessLicense", "Review.LicenseApplication.Address", ref Schema);
 					if (!rtn.IsSuccess)
 						return rtn;
 					rtn = sl.AddToSchemaByCommonID("CDR.BusinessLicense", "Review.ReviewType", ref Schema);
 					if (!rtn.IsSuccess)
 						return rtn;
 
-					rtn = m_ds.Init(Schema, base.CurrentUser.GetProvider());
+					rtn = dataSource.Init(Schema, base.CurrentUser.GetProvider());
 					if (rtn.IsSuccess)
 					{
 						DataSetPager dataSetPager = null;
-						rtn = m_ds.Select_AsSingleTable(dbCols, dbOps, null, ref dataSetPager);
+						rtn = dataSource.Select_AsSingleTable(dbCols, dbOps, null, ref dataSetPager);
 						if (rtn.IsSuccess)
 							dt = dataSetPager.Tables[0];
 					}					

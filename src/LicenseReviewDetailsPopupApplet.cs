@@ -149,10 +149,10 @@ namespace Welririx.CDR.BusinessLicense
 			{
 				// The key must be a boxed int. Any other type throws an InvalidCastException here,
 				// which the catch below turns into an error box.
-				IReviewDetailType crtRevwDtlType = (IReviewDetailType)base.CompList.GetByID(m_DETAIL);
-				if (crtRevwDtlType != null)
+				IReviewDetailType reviewDetailType = (IReviewDetailType)base.CompList.GetByID(m_DETAIL);
+				if (reviewDetailType != null)
 				{
-					crtRevwDtlType.ReviewType.ReviewTypeKey = (int)key;
+					reviewDetailType.ReviewType.ReviewTypeKey = (int)key;
 				}
 
 				oResult = base.OpenModalWindow(this.PageUrl, 625, 296, POPUPTITLE);
@@ -223,18 +223,16 @@ namespace Welririx.CDR.BusinessLicense
 		public Result OnRowSelected()
 		{
 			Result result = Result.Success;
-			bool selectBtnEnabled = false;
+			bool disableSelect = false;
 
 			GridState grid = (GridState)GetControlValueContaining(ReviewDetailTypeGridID);
 			if (grid != null)
 			{
-				// Despite the variable name, the value passed is a "disabled" flag: it is true
-				// when no row is selected and false when one is.
-				selectBtnEnabled = (grid.SelectedRows.Count > 0) ? false : true;
+				disableSelect = grid.SelectedRows.Count == 0;
 			}
 
-			SelectBtnDisabled = selectBtnEnabled;
-			result += base.Page.AddCommand(new CmdSetInternalButtonDisabled(NavigationBarSelectButtonID, selectBtnEnabled));
+			SelectBtnDisabled = disableSelect;
+			result += base.Page.AddCommand(new CmdSetInternalButtonDisabled(NavigationBarSelectButtonID, disableSelect));
 
 			return result;
 		}
@@ -273,13 +271,13 @@ namespace Welririx.CDR.BusinessLicense
 			sqlBuilder.InitializeQuery();
 
 			DBOperativeCollection dbOperatives = new DBOperativeCollection();
-			int licType = ((IReviewType)reviewDetailType.ReviewType).LicenseType.LicenseTypeKey;
+			int licType = reviewDetailType.ReviewType.LicenseType.LicenseTypeKey;
 
 			// Keys of 1 or below apply no license-type filter. Only rows whose ClassName is not
 			// the literal string "null" are kept then.
 			if (licType > 1)
 			{
-				dbOperatives.Add(new IDOperativeByCommonID("CDR.BusinessLicense", "ReviewDetailType.ReviewType.LicenseType", ComparisonOperator.Equal, ((IReviewType)reviewDetailType.ReviewType).LicenseType.LicenseTypeKey));
+				dbOperatives.Add(new IDOperativeByCommonID("CDR.BusinessLicense", "ReviewDetailType.ReviewType.LicenseType", ComparisonOperator.Equal, reviewDetailType.ReviewType.LicenseType.LicenseTypeKey));
 			}
 			else
 			{

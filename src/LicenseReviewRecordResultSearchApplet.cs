@@ -79,13 +79,13 @@ namespace Welririx.CDR.BusinessLicense
             
             //a filter to only select reviews that have no resultcode
             
-            DBOperativeCollection up = new DBOperativeCollection();
-            up.Add(new IDOperativeByCommonID("CDR.BusinessLicense", "Review.ReviewResult.Code", ComparisonOperator.Equal, " "));
-            up.Add(new IDOperativeByCommonID("CDR.BusinessLicense", "Review.LicenseApplication.LicenseNumber", ComparisonOperator.Equal, sLicNbr));
+            DBOperativeCollection whereOps = new DBOperativeCollection();
+            whereOps.Add(new IDOperativeByCommonID("CDR.BusinessLicense", "Review.ReviewResult.Code", ComparisonOperator.Equal, " "));
+            whereOps.Add(new IDOperativeByCommonID("CDR.BusinessLicense", "Review.LicenseApplication.LicenseNumber", ComparisonOperator.Equal, sLicNbr));
             // A single-space EmployeeID is treated as no employee, so no assignee filter is added.
             if (CurrentUser.Employee.EmployeeID != " ")
             { 
-                up.Add(new IDOperativeByCommonID("CDR.BusinessLicense", "Review.AssignedTo.EmployeeID", ComparisonOperator.Equal, CurrentUser.Employee.EmployeeID.ToString()));
+                whereOps.Add(new IDOperativeByCommonID("CDR.BusinessLicense", "Review.AssignedTo.EmployeeID", ComparisonOperator.Equal, CurrentUser.Employee.EmployeeID.ToString()));
             }
             // The filter collection built above is not passed to this overload, unlike the
             // parameterless InitView.
@@ -96,22 +96,22 @@ namespace Welririx.CDR.BusinessLicense
         public override Result InitView()
         {
             //a filter to only select reviews that have no resultcode            
-            DBOperativeCollection up = new DBOperativeCollection();
-            up.Add(new IDOperativeByCommonID("CDR.BusinessLicense", "Review.ReviewResult.Code", ComparisonOperator.Equal, " "));
+            DBOperativeCollection whereOps = new DBOperativeCollection();
+            whereOps.Add(new IDOperativeByCommonID("CDR.BusinessLicense", "Review.ReviewResult.Code", ComparisonOperator.Equal, " "));
             if (CurrentUser.Employee.EmployeeID != " ")
             { 
-                up.Add(new IDOperativeByCommonID("CDR.BusinessLicense", "Review.AssignedTo.EmployeeID", ComparisonOperator.Equal, CurrentUser.Employee.EmployeeID.ToString()));
+                whereOps.Add(new IDOperativeByCommonID("CDR.BusinessLicense", "Review.AssignedTo.EmployeeID", ComparisonOperator.Equal, CurrentUser.Employee.EmployeeID.ToString()));
             }
             // Initial filter: reviews whose result code is a single space, plus the assignee when
             // known.
-            return base.InitView(true, this.PagePath + @"/LicenseReviewRecordResultSearch.ascx", up);
+            return base.InitView(true, this.PagePath + @"/LicenseReviewRecordResultSearch.ascx", whereOps);
 
         }
 
         public override Result PerformSearch()
         {
             Result res = Result.Success;
-            DBOperativeCollection up = new DBOperativeCollection();
+            DBOperativeCollection whereOps = new DBOperativeCollection();
             DBOperativeCollection codeFilter = new DBOperativeCollection();
             // The three OR'd conditions match a missing result code whether stored as null, empty
             // or a single space.
@@ -119,17 +119,17 @@ namespace Welririx.CDR.BusinessLicense
             codeFilter.Add(new IDOperativeByCommonID("CDR.BusinessLicense", "Review.ReviewResult.Code", ComparisonOperator.Equal, ""));
             codeFilter.Add(new IDOperativeByCommonID("CDR.BusinessLicense", "Review.ReviewResult.Code", ComparisonOperator.Equal, " "));
             // Nested so the OR group stays grouped when ANDed with the license filter below.
-            up.Add(new IDOpNestCollection(codeFilter, Concatinator.OR, Concatinator.None));
+            whereOps.Add(new IDOpNestCollection(codeFilter, Concatinator.OR, Concatinator.None));
                       
             // The assignee filter from InitView is not added here, so searches after the first are
             // not limited to the current employee.
             if (VContext.Session[KeyValue] != null)
             {
                 string sKey = VContext.Session[KeyValue].ToString();
-                up.Add(new IDOperativeByCommonID("CDR.BusinessLicense", "Review.LicenseApplication.LicenseNumber", ComparisonOperator.Equal, sKey));
+                whereOps.Add(new IDOperativeByCommonID("CDR.BusinessLicense", "Review.LicenseApplication.LicenseNumber", ComparisonOperator.Equal, sKey));
             }
                        
-            res = base.PerformSearchAddingWhereOps(up);
+            res = base.PerformSearchAddingWhereOps(whereOps);
             return res;
         }
 
@@ -165,12 +165,12 @@ namespace Welririx.CDR.BusinessLicense
                                 if (cell.Column.Bind.CompareTo("ApplicationGroup.ApplicationGroupKey") == 0)
                                 {
                                     // Throws FormatException if the key cell is not an integer.
-                                    int iusageNo = int.Parse(cell.Value.ToString());
+                                    int iGroupKey = int.Parse(cell.Value.ToString());
                                     // Keys of 0 or 1 are never saved, so an earlier saved
                                     // ApGroupKey stays in place.
-                                    if (iusageNo > 1)
+                                    if (iGroupKey > 1)
                                     {
-                                        SaveStateValue("ApGroupKey", iusageNo);
+                                        SaveStateValue("ApGroupKey", iGroupKey);
                                     }
                                 }
                                 else if (cell.Column.Bind.CompareTo("ApplicationGroup.ApplicationGroupName") == 0)
@@ -194,8 +194,7 @@ namespace Welririx.CDR.BusinessLicense
             {
                 // Every component must implement IReview; otherwise the cast throws
                 // InvalidCastException.
-                IEnumerable<int> instMonitoring = cl.Select(x => ((IReviewBase)(IReview)x).ReviewKey);
-                int[] keySet = instMonitoring.ToArray();
+                int[] keySet = cl.Select(x => ((IReview)x).ReviewKey).ToArray();
                 // Several keys go to the group applet; a single key goes to the single-review
                 // applet. No callback is passed, so the grid is not refreshed afterwards.
                 if (keySet.Length > 1)
@@ -218,16 +217,16 @@ namespace Welririx.CDR.BusinessLicense
         {
             Result res = Result.Success;
             // Null means no grid or no selection; a selection never yields an empty array here.
-            int[] mutiplekeys = GetMultipleReviewKeys();
-            if (mutiplekeys != null)
+            int[] reviewKeys = GetMultipleReviewKeys();
+            if (reviewKeys != null)
             {
-                if (mutiplekeys.Length == 1)
+                if (reviewKeys.Length == 1)
                 { 
                     // OnUpdateGrid runs when the child closes, to requery and clear the selection.
-                    base.CallChildApplet("Welririx.CDR.BusinessLicense.LicenseReviewRecordResultApplet", new EventDelegate(OnUpdateGrid), new object[] { mutiplekeys[0] });
+                    base.CallChildApplet("Welririx.CDR.BusinessLicense.LicenseReviewRecordResultApplet", new EventDelegate(OnUpdateGrid), new object[] { reviewKeys[0] });
                 }
                 else
-                    base.CallChildApplet("Welririx.CDR.BusinessLicense.LicenseReviewRecordResultGroupApplet", new EventDelegate(OnUpdateGrid), new object[] { mutiplekeys });
+                    base.CallChildApplet("Welririx.CDR.BusinessLicense.LicenseReviewRecordResultGroupApplet", new EventDelegate(OnUpdateGrid), new object[] { reviewKeys });
             }
             else
             {
@@ -283,7 +282,7 @@ namespace Welririx.CDR.BusinessLicense
                     {
                         // Every selected row overwrites the key, so with a multiple selection the
                         // last row's key is returned. Returns 0 when nothing is found.
-                        foreach (GridState.GridRow row in ((GridState)gridState).SelectedRows)
+                        foreach (GridState.GridRow row in gridState.SelectedRows)
                         {
                             foreach (GridState.GridCell cell in row.Cells)
                             {
@@ -321,8 +320,8 @@ namespace Welririx.CDR.BusinessLicense
                 {
                     // Sized to the selected row count; a row without a Review.ReviewKey cell
                     // leaves a trailing 0 in the array.
-                    reviewKeys = new int[((GridState)gridState).SelectedRows.Count];
-                    foreach (GridState.GridRow row in ((GridState)gridState).SelectedRows)
+                    reviewKeys = new int[gridState.SelectedRows.Count];
+                    foreach (GridState.GridRow row in gridState.SelectedRows)
                     {
                         foreach (GridState.GridCell cell in row.Cells)
                         {
@@ -362,7 +361,7 @@ namespace Welririx.CDR.BusinessLicense
         {
             if (info != null && info.Length > 0 && info[0] is GridState && VContext.Session[SessionPopupSource] != null)
             {
-                string sWidgetValue = (string)VContext.Session[SessionPopupSource];
+                string sWidgetId = (string)VContext.Session[SessionPopupSource];
                 // Removed before use so a later close without a matching open does nothing.
                 VContext.Session.Remove(SessionPopupSource);
 
@@ -372,7 +371,7 @@ namespace Welririx.CDR.BusinessLicense
                 {
                     // Only the selected row's key is written back; a selection without a key
                     // leaves the widget as it was.
-                    return SetControlValue(sWidgetValue, Converter.CastToString(grd.SelectedKey));
+                    return SetControlValue(sWidgetId, Converter.CastToString(grd.SelectedKey));
                 }
 
             }
