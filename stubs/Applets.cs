@@ -580,9 +580,9 @@ namespace Welririx.UI.Web
 			SaveStateValue("InfoViewerComponentName", componentName);
 			SaveStateValue("InfoViewerInitVal", key);
 			var parent = ParentDelegate?.Applet;
-			var grid = parent?.VContext.ControlValues.Cast<DictionaryEntry>().Where(e => e.Value is GridState g && g.IndexOf(key) >= 0)
+			var gridName = parent?.VContext.ControlValues.Cast<DictionaryEntry>().Where(e => e.Value is GridState g && g.IndexOf(key) >= 0)
 				.Select(e => (string)e.Key).FirstOrDefault();
-			SaveStateValue("InfoViewerGridName", grid);
+			SaveStateValue("InfoViewerGridName", gridName);
 			return Result.Success;
 		}
 

@@ -88,7 +88,7 @@ namespace Welririx.UI.Web.Controls
 		/// <summary>Applets just started in containers: their first load runs after the load or rule that started them.</summary>
 		readonly List<VisualApplet> startedContained = new List<VisualApplet>();
 
-		static string Shown(Control c) => c.Visible + "|" + (c as WxControl)?.Enabled + "|" + (c as WxControl)?.Required + "|" + (c as GridColumn)?.HideAlways;
+		static string DisplayState(Control c) => c.Visible + "|" + (c as WxControl)?.Enabled + "|" + (c as WxControl)?.Required + "|" + (c as GridColumn)?.HideAlways;
 
 		/// <summary>Keeps what the applet changed directly on controls for the later requests of this view.</summary>
 		void KeepChanges()
@@ -96,14 +96,14 @@ namespace Welririx.UI.Web.Controls
 			foreach (var kv in snapshot.ToList())
 			{
 				var c = kv.Key;
-				if (Shown(c) == kv.Value || c.Page != this) continue;
+				if (DisplayState(c) == kv.Value || c.Page != this) continue;
 				var was = kv.Value.Split('|');
 				string key = Decorate(c);
 				if (was[0] != c.Visible.ToString()) Keep(new CmdSetControlAttribute(key, "Visible", c.Visible));
 				if (c is WxControl w && was[1] != w.Enabled.ToString()) Keep(new CmdSetControlAttribute(key, "Enabled", w.Enabled));
 				if (c is WxControl r && was[2] != r.Required.ToString()) Keep(new CmdSetControlAttribute(key, "Required", r.Required));
 				if (c is GridColumn gc && was[3] != gc.HideAlways.ToString()) Keep(new CmdSetControlAttribute(key, "HideAlways", gc.HideAlways));
-				snapshot[c] = Shown(c);
+				snapshot[c] = DisplayState(c);
 			}
 		}
 
@@ -269,12 +269,12 @@ namespace Welririx.UI.Web.Controls
 				if (c is InputControl && !owner.VContext.ControlValues.ContainsKey(key))
 				{
 					object v;
-					owner.VContext.ControlValues[key] = c is CheckBox cb ? cb.Checked : c.Bind != null && Binding.TryGet(owner.CompList, c.Bind, out v) ? v : (object)"";
+					owner.VContext.ControlValues[key] = c is CheckBox cb ? cb.Checked : c.Bind != null && Binding.TryGet(owner.CompList, c.Bind, out v) ? v : "";
 				}
 				if (c is Grid g) g.State = StateOf(g);
 				if (c is TabPane tp && owner.VContext.ControlValues[key] is string cur) tp.CurrentTab = cur;
 			}
-			foreach (var c in new[] { root }.Concat(Descendants(root)).Where(x => x.ID != null)) snapshot[c] = Shown(c);
+			foreach (var c in new[] { root }.Concat(Descendants(root)).Where(x => x.ID != null)) snapshot[c] = DisplayState(c);
 		}
 
 		internal GridState StateOf(Grid g)
@@ -470,7 +470,7 @@ namespace Welririx.UI.Web.Controls
 				if (!c.Apply(this)) left.Add(c);
 			}
 			if (View != null) foreach (var c in View.Sticky.Values.ToList()) c.Apply(this);
-			foreach (var c in snapshot.Keys.ToList()) snapshot[c] = Shown(c);
+			foreach (var c in snapshot.Keys.ToList()) snapshot[c] = DisplayState(c);
 			return left;
 		}
 

@@ -269,9 +269,9 @@ namespace Welririx.Core.Data
 			var rows = root.Rows.Where(r => where.Matches(store, root, r));
 			foreach (var o in orderBy ?? Enumerable.Empty<string>())
 			{
-				string[] op;
-				store.Root(o, out op);
-				rows = rows.OrderBy(r => store.Resolve(root, r, op), Comparer<object>.Create(CompareNullable));
+				string[] orderPath;
+				store.Root(o, out orderPath);
+				rows = rows.OrderBy(r => store.Resolve(root, r, orderPath), Comparer<object>.Create(CompareNullable));
 			}
 			foreach (var r in rows.ToList())
 			{

@@ -38,7 +38,7 @@ namespace Welririx.CDR.BusinessLicense
 		LogCollection Logs { get; }
 		Result RecordReviewResult();
 		Result RecordReviewResult(IReview reReview, IReviewProblem resolveInfo);
-		Result RecordReviewResult(IReview result, IReviewProblem resolveInfo, IReview reReview, bool resolveProblems, bool scheduleReReview);
+		Result RecordReviewResult(IReview source, IReviewProblem resolveInfo, IReview reReview, bool resolveProblems, bool scheduleReReview);
 		Result AssignReview(IEmployee employee);
 		Result AssignDepartment(IDepartment department);
 		int GetOpenProblemCount();
@@ -108,17 +108,17 @@ namespace Welririx.CDR.BusinessLicense
 		/// schedules reReview and resolves the open problems with resolveInfo when asked. A result
 		/// that resolves problems and has an auto-resolve code resolves them with that code.
 		/// </summary>
-		public Result RecordReviewResult(IReview result, IReviewProblem resolveInfo, IReview reReview, bool resolveProblems, bool scheduleReReview)
+		public Result RecordReviewResult(IReview source, IReviewProblem resolveInfo, IReview reReview, bool resolveProblems, bool scheduleReReview)
 		{
-			if (result != null && result != this)
+			if (source != null && source != this)
 			{
-				ReviewResult = result.ReviewResult;
-				ResultDateTime = Given(result.ResultDateTime, ResultDateTime);
-				StartDateTime = Given(result.StartDateTime, StartDateTime);
-				CompletedDateTime = Given(result.CompletedDateTime, CompletedDateTime);
-				if (result.ActualTime > 0) ActualTime = result.ActualTime;
-				if (HasValue(result.ResultBy.EmployeeID)) ResultBy = result.ResultBy;
-				if (HasValue(result.Comments)) Comments = result.Comments;
+				ReviewResult = source.ReviewResult;
+				ResultDateTime = Given(source.ResultDateTime, ResultDateTime);
+				StartDateTime = Given(source.StartDateTime, StartDateTime);
+				CompletedDateTime = Given(source.CompletedDateTime, CompletedDateTime);
+				if (source.ActualTime > 0) ActualTime = source.ActualTime;
+				if (HasValue(source.ResultBy.EmployeeID)) ResultBy = source.ResultBy;
+				if (HasValue(source.Comments)) Comments = source.Comments;
 			}
 			Result r = RecordReviewResult();
 			if (r.IsSuccess && scheduleReReview && reReview != null) r += ScheduleReReview(reReview);

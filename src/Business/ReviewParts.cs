@@ -117,8 +117,8 @@ namespace Welririx.CDR.BusinessLicense
 		{
 			var where = new DBOperativeCollection();
 			where.Add(new IDOperativeByCommonID("CDR.BusinessLicense", "ReviewType.Code", ComparisonOperator.Equal, Converter.CastToString(code).Trim()));
-			int licenseType = LicenseType.LicenseTypeKey;
-			if (licenseType > 1) where.Add(new IDOperativeByCommonID("CDR.BusinessLicense", "ReviewType.LicenseType", ComparisonOperator.Equal, licenseType));
+			int licenseTypeKey = LicenseType.LicenseTypeKey;
+			if (licenseTypeKey > 1) where.Add(new IDOperativeByCommonID("CDR.BusinessLicense", "ReviewType.LicenseType", ComparisonOperator.Equal, licenseTypeKey));
 			Load(where);
 			return IsLoaded;
 		}
